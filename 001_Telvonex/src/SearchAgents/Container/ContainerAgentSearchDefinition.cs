@@ -6,7 +6,6 @@ namespace Telvonex.SearchAgents.Container
     using Telvonex.OptimizerCommon.Metadata;
     using Telvonex.OptimizerCommon.Metadata.EventSearch;
     using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
-    using Telvonex.OptimizerCommon.Service;
     using Telvonex.OptimizerCommon.Tracking;
     using Telvonex.OptimizerCommon.UI.Elements;
     using Telvonex.OptimizerCommon.Util;

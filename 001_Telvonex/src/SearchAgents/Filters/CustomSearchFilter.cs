@@ -19,7 +19,7 @@ namespace Telvonex.SearchAgents.Filters
         /// Indicates if multiple values can be selected in the filter
         /// Multiple reults can be returned in one SearchResult
         /// </summary>
-        public bool AllowMultipleValues { get; set; }
+        public bool AllowMultipleValues { get => MultipleValuesAllowed; set => MultipleValuesAllowed = value; }
 
         public override bool Equals(object obj)
         {

@@ -1,7 +1,5 @@
 using Telvonex.ApplicationTracking;
 using Telvonex.LoggerRegistryConfig;
-using Telvonex.OptimizerCommon.Analytics;
-using Telvonex.OptimizerCommon.Exceptions;
 using Telvonex.OptimizerCommon.Metadata;
 using Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
 using Telvonex.OptimizerCommon.Tracking;
@@ -68,7 +66,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
             // Wraps the legacy overload's arguments so both entry points run through the
             // SearchInput path.
             SearchInput searchInput = new SearchInput(sessionId, from, to, items);
-            base.Search(searchInput, ct);
+            Search(searchInput, ct);
         }
 
         protected override void Search(SearchInput searchInput, CancellationToken ct)
@@ -84,7 +82,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
                 var descendingOrder = searchInput.SortOrder == SearchSortOrder.StartTimeDescending || searchInput.SortOrder == SearchSortOrder.EndTimeDescending;
 
                 var timeRange = new TimeRange(searchInput.From, searchInput.To);
-                var searchParameters = new SearchParameters(DeviceItem.GetMetadataDevices(searchInput.Items), timeRange, descendingOrder, searchInput.SessionId);
+                var searchParameters = new SearchParameters(DeviceItem.GetMetadataDevices(searchInput.Items), timeRange, !descendingOrder, searchInput.SessionId);
                 
                 Log.Info($"New forensic search: [{timeRange}] Active filters: {GetActiveFiltersString()}");
 

@@ -1,15 +1,11 @@
 using Telvonex.ApplicationTracking;
-using Telvonex.OptimizerCommon.Configuration.ItemExtension;
 using Telvonex.OptimizerCommon.Metadata;
 using Telvonex.OptimizerCommon.Metadata.Analytics;
-using Telvonex.OptimizerCommon.Metadata.Analytics.Person;
-using Telvonex.OptimizerCommon.Metadata.Analytics.Vehicle;
 using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
 using Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
+using VideoObjectSearch = Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
 using Telvonex.SearchAgents.Filters;
 using Telvonex.SearchAgents.Metadata;
-using Telvonex.SearchAgents.SearchUI;
-using Telvonex.SearchAgents.SearchUI.Filters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using VideoOS.Platform.Search;
 using VideoOS.Platform.Search.Results;
 
 namespace Telvonex.SearchAgents.Metadata

@@ -1,7 +1,5 @@
 using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
-using Telvonex.OptimizerCommon.Metadata.EventSearch.MIP;
 using Telvonex.SearchAgents.Filters;
-using Telvonex.SearchAgents.SearchUI.Filters;
 using System.Collections.Generic;
 using System.Linq;
 using VideoOS.Platform.Search;

@@ -30,6 +30,4 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
         public EventRule MatchedRule { get; }
         public object Cookie { get; }
     }
-
-    internal delegate void MatchEventHandler(object sender, MatchEventArgs e);
 }

@@ -78,8 +78,6 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
         }
     }
 
-    internal delegate void VideoObjectFoundEventHandler(object sender, VideoObjectFoundEventArgs e);
-
     internal class VideoObjectFoundEventArgs : EventArgs
     {
         public VideoObjectFoundEventArgs(VideoObject videoObject, object cookie)

@@ -163,7 +163,7 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
 
         /// <summary>
         /// Objects unseen for more than 10 minutes of recording time are treated as complete; in
-        /// descending order the newest cached frame is First.
+        /// descending order the frame read last, the oldest, is Last too.
         /// </summary>
         void CleanupOldObjects(DateTime timeUtc, object cookie)
         {
@@ -178,7 +178,7 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
             else
             {
                 candidateForHandling = frameCache
-                .Where(f => (timeUtc - f.Value.First().FrameUtcTime) < -TimeSpan.FromMinutes(10))
+                .Where(f => (timeUtc - f.Value.Last().FrameUtcTime) < -TimeSpan.FromMinutes(10))
                 .Select(k => k.Key);
             }
 
@@ -339,7 +339,9 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
                 transformation);
 
             // In descending order frames arrive newest first, so born and death times swap ends of
-            // the list.
+            // the list, and the trail is turned to run from born to death.
+            if (!isAscendingOrder)
+                trail.Reverse();
             return new VideoObject(
                                     id,  /// ID
                                     isAscendingOrder ? objectFrames.First().FrameUtcTime : objectFrames.Last().FrameUtcTime, /// Born time

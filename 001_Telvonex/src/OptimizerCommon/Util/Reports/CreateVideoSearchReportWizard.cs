@@ -1,6 +1,5 @@
 using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.UI.Controls.Snapshot;
-using Telvonex.OptimizerCommon.UI.UIControls;
 using Telvonex.OptimizerCommon.UI.Util;
 using System;
 using System.Collections.Generic;

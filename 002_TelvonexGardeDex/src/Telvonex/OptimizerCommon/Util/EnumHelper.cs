@@ -5,9 +5,9 @@ using System.Reflection;
 
 namespace Telvonex.OptimizerCommon.Util
 {
-    class EnumHelper
+    static class EnumHelper
     {
-		public static string GetDescription(Enum value)
+		public static string GetDescription(this Enum value)
 		{
 			// A value with no named member, such as a combined or out-of-range number, yields no
 			// member here, so the plain ToString text is returned.

@@ -1,4 +1,3 @@
-using Telvonex.OptimizerCommon.Properties;
 using System;
 using System.Drawing;
 using VideoOS.Platform;
