@@ -35,6 +35,15 @@ namespace SmartClient
                 case "search":
                     Searches.Run(CreateDefinition(SearchDefinitionType), options);
                     return 0;
+                case "report":
+                    Reports.Run(CreateDefinition(SearchDefinitionType), options);
+                    return 0;
+                case "doorstation":
+                    DoorStations.Run(CreateDefinition(DoorStations.DefinitionType), options);
+                    return 0;
+                case "callhistory":
+                    CallHistoryJob.Run(CreateDefinition(DoorStations.DefinitionType), options);
+                    return 0;
                 default:
                     Console.WriteLine("unknown command: " + args[1]);
                     return 2;

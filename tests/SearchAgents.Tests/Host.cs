@@ -106,12 +106,7 @@ namespace SearchAgents.Tests
             string.Concat(data.Select(d => $"<tt:SimpleItem Name=\"{d.name}\" Value=\"{d.value}\"/>")) +
             "</tt:Data></tt:Message></wsnt:Message></wsnt:NotificationMessage></tt:Event></tt:MetadataStream>";
 
-        private static string FindRoot()
-        {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Telvonex.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            return dir;
-        }
+        private static string FindRoot() => Path.GetFullPath(typeof(Host).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+            .Cast<System.Reflection.AssemblyMetadataAttribute>().First(a => a.Key == "RepositoryRoot").Value);
     }
 }

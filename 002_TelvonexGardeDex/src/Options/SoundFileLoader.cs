@@ -67,7 +67,7 @@ namespace Telvonex.GardeDex.Options
             OpenFileDialog openFileDialog = new OpenFileDialog()
             {
                 InitialDirectory = folder.FullName,
-                Filter = $"{Resources.FileFilterWav} (*.wav)|*.wav",
+                Filter = Resources.FileFilterWav,
                 FilterIndex = 0,
                 RestoreDirectory = true,
             };

@@ -130,7 +130,7 @@ namespace Telvonex.GardeDex.SimulateCall
             {
                 // Items are DeviceData; a call is allowed only for a selected device with no
                 // configuration error.
-                if (CameraNameList.SelectedItem != null && ((DeviceData)CameraNameList.SelectedItem).CameraModelData.ConfigurationError == CameraConfigurationError.NoError)
+                if (CameraNameList.SelectedItem != null && ((DeviceData)CameraNameList.SelectedItem).CameraModelData.ConfigurationError == Client.ConfigurationError.NoErrorsFound)
                 {
                     ButtonMakeCall.IsEnabled = true;
                 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 using VideoOS.Platform;
 
@@ -13,6 +14,15 @@ namespace Telvonex.OptimizerCommon.Metadata
         {
             Device = device;
             TimeRange = timeRange;
+        }
+
+        /// <summary>
+        /// The ranges are joined into one, so they must touch or overlap in turn. An empty collection gives
+        /// an empty range, as a live search has.
+        /// </summary>
+        public DeviceParameters(Item device, TimeRangeCollection timeRanges)
+            : this(device, timeRanges.Aggregate(TimeRange.Empty, (sum, range) => sum + range))
+        {
         }
 
         public Item Device { get; }

@@ -98,6 +98,7 @@ namespace Telvonex.SearchAgents.Toolbar
                 lastReportLocation = string.Empty;
                 smartClientNotification.Show("Creating search report...", SmartClientMessageDataType.Normal);
 
+                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                 // File.Create overwrites an existing file of the same name; the stream is closed
                 // before the success message is shown.
                 using (FileStream stream = File.Create(fileName))
@@ -165,13 +166,13 @@ namespace Telvonex.SearchAgents.Toolbar
 
         /// <summary>
         /// Camera results are used directly, metadata results via their first related camera; any
-        /// other kind yields null and the result is skipped.
+        /// other kind, or no item, yields null and the result is skipped.
         /// </summary>
         private Item GetCameraFromSearchResult(SearchResultData searchResult)
         {
-            if (searchResult.Item.FQID.Kind == Kind.Camera)
+            if (searchResult.Item?.FQID.Kind == Kind.Camera)
                 return searchResult.Item;
-            else if (searchResult.Item.FQID.Kind == Kind.Metadata)
+            else if (searchResult.Item?.FQID.Kind == Kind.Metadata)
                 return DeviceItem.GetFirstRelatedCamera(searchResult.Item);
             else
                 return null;

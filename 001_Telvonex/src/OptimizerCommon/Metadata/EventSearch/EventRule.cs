@@ -20,6 +20,15 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
             DataConditions = dataConditions;
         }
 
+        /// <summary>
+        /// A rule that matches every event of the topic, whatever its source and data.
+        /// </summary>
+        public EventRule(string name, string eventTopic) : this(name, eventTopic, null, null)
+        {
+        }
+
+        public string EventTopic => eventTopic;
+
         internal IEnumerable<Condition> SourceConditions { get; private set; }
 
         internal IEnumerable<Condition> DataConditions { get; private set; }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using Telvonex.OptimizerCommon.Metadata.Source;
 using VideoOS.Platform;
 
 
@@ -17,8 +18,21 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
     internal class EventSearcher : MetadataReader
     {
         private SearchReport searchReport;
+        private readonly MetadataLiveReader liveReader;
 
-        public virtual IList<EventRule> EventRules { get; set; }
+        public EventSearcher()
+        {
+        }
+
+        /// <summary>
+        /// Searches the live metadata that arrives from now on, until cancelled, instead of recorded metadata.
+        /// </summary>
+        public EventSearcher(MetadataLiveReader liveReader)
+        {
+            this.liveReader = liveReader;
+        }
+
+        public virtual IList<EventRule> EventRules { get; set; } = new List<EventRule>();
 
         public virtual event MatchEventHandler OnMatch;
 
@@ -28,7 +42,9 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
             // Create a SearchReport with one DeviceReport per device
             searchReport = new SearchReport(searchParameters.DeviceParameters.Select(d => d.Device));
 
-            DataRangeCollection dataRanges = await base.StartAsync(searchParameters, ct);
+            DataRangeCollection dataRanges = liveReader != null
+                ? await liveReader.StartAsync(searchParameters, HandleMetadata, ct)
+                : await base.StartAsync(searchParameters, ct);
 
             foreach (KeyValuePair<Item, TimeRange> item in dataRanges)
             {

@@ -55,7 +55,7 @@ namespace Telvonex.OptimizerCommon.Util.Reports
       ClientControl.Instance.RegisterUIControlForAutoTheming(this);
       verticalDivider.BackColor = TelvonexColors.Grey5;
       reportDestinationLinkLabel.LinkColor = TelvonexColors.Blue4;
-      reportDestinationLinkLabel.Text = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Milestone";
+      reportDestinationLinkLabel.Text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Milestone");
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ namespace Telvonex.OptimizerCommon.Util.Reports
       // Local time here, while the report is stamped in UTC; the result looks like
       // "Name_yyyy-MM-dd--HH-mm-ss.pdf".
       string text2 = DateTime.Now.ToString("yyyy-MM-dd--HH-mm-ss");
-      return reportDestinationLinkLabel.Text + "\\" + text1 + "_" + text2 + ".pdf";
+      return Path.Combine(reportDestinationLinkLabel.Text, text1 + "_" + text2 + ".pdf");
     }
 
     private void LoadVideoSearchItem(int index)
@@ -251,7 +251,7 @@ namespace Telvonex.OptimizerCommon.Util.Reports
       tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 280f));
       tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 2f));
       tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100f));
-      tableLayoutPanel1.Controls.Add(flowLayoutPanel1, 3, 1);
+      tableLayoutPanel1.Controls.Add(flowLayoutPanel1, 2, 1);
       tableLayoutPanel1.Controls.Add(panel2, 0, 0);
       tableLayoutPanel1.Controls.Add(panel3, 2, 0);
       tableLayoutPanel1.Controls.Add(verticalDivider, 1, 0);

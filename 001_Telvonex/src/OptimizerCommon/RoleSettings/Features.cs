@@ -1,0 +1,10 @@
+namespace Telvonex.OptimizerCommon.RoleSettings
+{
+    /// <summary>
+    /// Features a user's role can allow or deny.
+    /// </summary>
+    internal enum Features
+    {
+        VisitorManagementCallHistory,
+    }
+}

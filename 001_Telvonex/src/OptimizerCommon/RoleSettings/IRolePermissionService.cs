@@ -1,0 +1,7 @@
+namespace Telvonex.OptimizerCommon.RoleSettings
+{
+    internal interface IRolePermissionService
+    {
+        bool IsFeatureEnabled(Features feature);
+    }
+}
