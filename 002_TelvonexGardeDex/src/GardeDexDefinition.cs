@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.ApplicationTracking;
 using Telvonex.GardeDex.Client;
 using Telvonex.GardeDex.Options;
+using Telvonex.GardeDex.UI;
 using Telvonex.GardeDex.Vapix;
 using Telvonex.LoggerRegistryConfig;
 using VideoOS.Platform;
@@ -20,6 +22,7 @@ namespace Telvonex.GardeDex
     {
         private static List<CameraModelData> doorStations = new List<CameraModelData>();
         private static DefinitionError error = DefinitionError.NotInitialized;
+        private static SynchronizationContext uiContext;
         private List<WorkSpaceToolbarPlugin> workSpaceToolbarPlugins;
         private List<SettingsPanelPlugin> settingsPanelPlugins;
 
@@ -90,7 +93,11 @@ namespace Telvonex.GardeDex
         {
             Tracker.Init("GardeDex");
             ConfigStore = new ConfigStore();
-            MetadataCallStateMonitor.Init(GetDoorStationInfo(true).Where(d => d.CanUseMetadataForCallStatus).Select(d => d.Metadata));
+            // The host calls Init on its UI thread; the call windows open there.
+            uiContext = SynchronizationContext.Current;
+            var stations = GetDoorStationInfo(true).Where(d => d.CanUseMetadataForCallStatus).ToList();
+            MetadataCallStateMonitor.Init(stations.Select(d => d.Metadata));
+            stations.ForEach(WatchCalls);
             Task.Run(() => MetadataCallStateMonitor.StartAsync()).Track(Tracker.Instance, "Metadata call state monitoring");
         }
 
@@ -107,6 +114,38 @@ namespace Telvonex.GardeDex
         /// </summary>
         public override List<SettingsPanelPlugin> SettingsPanelPlugins =>
             settingsPanelPlugins ?? (settingsPanelPlugins = new List<SettingsPanelPlugin> { new TelvonexIntercomSettingsPanelPlugin() });
+
+        /// <summary>
+        /// A call from the station opens its call window when the popup option is on; a call that rang until the
+        /// station gave up (NoAnswer) is missed, and the call history buttons' titles follow the count.
+        /// </summary>
+        private static void WatchCalls(CameraModelData station)
+        {
+            if (!MetadataCallStateMonitor.TryGetCallStateService(station.Metadata, out var service))
+            {
+                return;
+            }
+
+            service.OnCallStateChanged += (sender, e) =>
+            {
+                if (service.CallStateChangeReason == CallStateChangeReason.Initiated && ConfigStore.Options.EnablePluginPopup)
+                {
+                    if (uiContext == null)
+                    {
+                        Log.Error("No UI thread to open the call window on");
+                    }
+                    else
+                    {
+                        uiContext.Post(_ => CallWindow.Open(station), null);
+                    }
+                }
+                else if (service.CallStateChangeReason == CallStateChangeReason.NoAnswer)
+                {
+                    GlobalUnhandledCalls++;
+                    WorkSpaceToolbarCallHistoryPlugin.UpdateTitles();
+                }
+            };
+        }
 
         /// <summary>
         /// The model whose name starts the hardware's model name ("A8105-E" is A8105), else Unknown.

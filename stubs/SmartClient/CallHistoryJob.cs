@@ -28,6 +28,8 @@ namespace SmartClient
         public static void Run(PluginDefinition definition, Options options)
         {
             var station = GardeDexDefinition.GetDoorStationInfo(false).FirstOrDefault() ?? throw new ArgumentException("no door station in the site");
+            // The call window is not part of this job (not stored).
+            GardeDexDefinition.ConfigStore.Options.EnablePluginPopup = false;
             var plugin = definition.WorkSpaceToolbarPlugins.Single();
             var button = plugin.GenerateWorkSpaceToolbarPluginInstance();
             button.Init(null);
@@ -60,6 +62,7 @@ namespace SmartClient
             form.Close();
 
             Console.WriteLine("> turn the option ShowCallHistoryButton off and load the plug-in again");
+            GardeDexDefinition.ConfigStore.Load();
             GardeDexDefinition.ConfigStore.Options.ShowCallHistoryButton = false;
             GardeDexDefinition.ConfigStore.Save();
             definition.Close();

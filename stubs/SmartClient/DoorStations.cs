@@ -3,16 +3,26 @@
 // while the door station rings, is answered and hangs up.
 // The sample site doorsite/ names a door station at http://127.0.0.1:18090/: start the door station stand-in on port
 // 18090 (in-process with --station-port 18090, or as DoorStation.exe 18090 <site> <metadata guid>).
+// The command "callwindow" (RunCallWindow) shows the plug-in's call window and presses its buttons; doorsite-nolock/ is
+// the same site with no lock output on the door station.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Windows.Forms;
 using DoorStation;
 using Telvonex.GardeDex;
 using Telvonex.GardeDex.Client;
+using Telvonex.GardeDex.Options;
+using Telvonex.GardeDex.Options.PopupConfig;
+using Telvonex.GardeDex.UI;
 using Telvonex.GardeDex.Vapix;
 using VideoOS.Platform;
+using VideoOS.Platform.Client;
 
 namespace SmartClient
 {
@@ -78,6 +88,202 @@ namespace SmartClient
             {
                 server?.Dispose();
                 definition.Close();
+            }
+        }
+
+        /// <summary>
+        /// The call window, on the client's UI thread (run under Xvfb). The door station stand-in runs in-process on
+        /// --station-port N. Options: --option Name=value (repeatable) sets a plug-in option for this run (e.g.
+        /// EnablePushToTalk=true); --action "event name" (repeatable) and --access-event "event name" set the station's
+        /// custom actions and access override (user-defined events of the site); --ring-timeout S is the stand-in's
+        /// ring time. Steps (--do, repeatable), each followed by what it caused: ring [extension] | answer | mute |
+        /// unmute | talk | release (push to talk: hold and let go) | open | extended | action name | hangup | missed
+        /// (waits for the call to ring out) | close | hold seconds.
+        /// </summary>
+        public static void RunCallWindow(Options options)
+        {
+            // The client's UI thread: the plug-in opens its call windows there.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var definition = Program.CreateDefinition(DefinitionType);
+            var station = GardeDexDefinition.GetDoorStationInfo(false).FirstOrDefault() ?? throw new ArgumentException("no door station in the site");
+            Print(station);
+            foreach (var option in options.GetAll("option").Select(o => o.Split('=')))
+            {
+                var property = typeof(GardeDexConfig).GetProperty(option[0]);
+                property.SetValue(GardeDexDefinition.ConfigStore.Options, Convert.ChangeType(option[1], property.PropertyType, CultureInfo.InvariantCulture));
+            }
+
+            // The type TriggerEvent is compiled into both plug-ins: the door station plug-in's is taken through its actions.
+            var eventType = typeof(PopupAssociatedActions).GetProperty(nameof(PopupAssociatedActions.AccessOverrideTriggerEvent)).PropertyType;
+            object Event(string name)
+            {
+                var triggerEvent = Activator.CreateInstance(eventType);
+                eventType.GetProperty("Id").SetValue(triggerEvent, Program.FindItem(name, Kind.TriggerEvent).FQID.ObjectId);
+                eventType.GetProperty("Name").SetValue(triggerEvent, name);
+                return triggerEvent;
+            }
+            var customEvents = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(eventType));
+            options.GetAll("action").ToList().ForEach(name => customEvents.Add(Event(name)));
+            var popupSettings = new PopupCameraSettingService();
+            var popupConfiguration = popupSettings.Load();
+            popupConfiguration.Actions[station.Cameras.First().FQID] = (PopupAssociatedActions)Activator.CreateInstance(typeof(PopupAssociatedActions),
+                options.Get("access-event") == null ? null : Event(options.Get("access-event")), customEvents);
+            popupSettings.Save(popupConfiguration);
+            var plugin = definition.WorkSpaceToolbarPlugins.Single();
+            var toolbar = plugin.GenerateWorkSpaceToolbarPluginInstance();
+            toolbar.Init(null);
+            Console.WriteLine($"Toolbar button \"{plugin.Name}\": title \"{toolbar.Title}\"");
+
+            var server = new DoorStationServer(int.Parse(options.Get("station-port")), SiteFolder.Path, station.Metadata.FQID.ObjectId);
+            // The window asks for the door and lock state every second: those requests are left out.
+            server.Logged += line =>
+            {
+                if (!line.Contains("check=") && !line.Contains("group=IOPort"))
+                    Console.WriteLine("[door station] " + line);
+            };
+            server.RingTimeout = TimeSpan.FromSeconds(double.Parse(options.Get("ring-timeout") ?? "30", CultureInfo.InvariantCulture));
+            server.Start();
+            // The plug-in's call monitoring starts its live metadata sources in the background.
+            Pump(null, 0.5);
+            try
+            {
+                foreach (var command in options.GetAll("do"))
+                {
+                    Step(command, server, toolbar);
+                }
+            }
+            finally
+            {
+                Application.OpenForms.OfType<CallWindow>().ToList().ForEach(w => w.Close());
+                server.Dispose();
+                definition.Close();
+            }
+        }
+
+        /// <summary>
+        /// Does one step as the visitor or the user would, waits for what it causes and prints the station, the new
+        /// event log lines and the window.
+        /// </summary>
+        private static void Step(string command, DoorStationServer server, WorkSpaceToolbarPluginInstance toolbar)
+        {
+            const int ButtonDown = 0x201, ButtonUp = 0x202;
+            var words = command.Split(new[] { ' ' }, 2);
+            var window = Application.OpenForms.OfType<CallWindow>().LastOrDefault();
+            var eventCount = EventLines().Length;
+            var missed = GardeDexDefinition.GlobalUnhandledCalls;
+            Console.WriteLine("> " + command);
+            switch (words[0])
+            {
+                case "ring":
+                    var previous = window;
+                    server.Ring(words.Length > 1 ? words[1] : DoorStationServer.DefaultExtension);
+                    Pump(() => (window = Application.OpenForms.OfType<CallWindow>().LastOrDefault()) != previous && window?.Status == CallStatus.IncomingCall);
+                    break;
+                case "answer":
+                    Press(window, "LeftButton", ButtonDown, ButtonUp);
+                    Pump(() => server.CurrentCallState == "Active" && window.Status == CallStatus.InConversation);
+                    break;
+                case "mute":
+                case "release":
+                    Press(window, "LeftButton", words[0] == "mute" ? ButtonDown : 0, ButtonUp);
+                    Pump(() => server.InputGain == "mute");
+                    break;
+                case "unmute":
+                case "talk":
+                    Press(window, "LeftButton", ButtonDown, words[0] == "unmute" ? ButtonUp : 0);
+                    Pump(() => server.InputGain != "mute");
+                    break;
+                case "open":
+                    Press(window, "MiddleButton", ButtonDown, ButtonUp);
+                    Pump(() => EventLines().Length > eventCount, 3);
+                    Console.WriteLine(EventLines().Length > eventCount ? "[window] the door opener was used" : "[window] the open door button did nothing");
+                    break;
+                case "extended":
+                    ((Button)window.Controls["ExtendedButton"]).PerformClick();
+                    Pump(() => EventLines().Length > eventCount, 3);
+                    break;
+                case "action":
+                    window.Controls.OfType<Button>().Single(b => b.Text == words[1]).PerformClick();
+                    Pump(() => EventLines().Length > eventCount, 3);
+                    break;
+                case "hangup":
+                    Press(window, "RightButton", ButtonDown, ButtonUp);
+                    Pump(() => server.CurrentCall == null && (window.IsDisposed || window.Status == CallStatus.TerminatedCall));
+                    break;
+                case "missed":
+                    Pump(() => GardeDexDefinition.GlobalUnhandledCalls > missed, server.RingTimeout.TotalSeconds + 10);
+                    break;
+                case "close":
+                    ((Button)window.Controls["CloseButton"]).PerformClick();
+                    break;
+                case "hold":
+                    Console.WriteLine("[hold]");
+                    Pump(null, double.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                default:
+                    Console.WriteLine("unknown step: " + command);
+                    break;
+            }
+
+            // Lets the window show what the step caused.
+            Pump(null, 0.3);
+            Console.WriteLine($"[door station] call {server.Calls.FirstOrDefault()?.CallId ?? "-"}: {server.CurrentCallState}, "
+                + $"lock {(server.LockOpen ? "open" : "locked")}, input gain {server.InputGain}");
+            EventLines().Skip(eventCount).ToList().ForEach(line => Console.WriteLine("[event log] " + line));
+            if (window == null || window.IsDisposed)
+            {
+                Console.WriteLine("[window] closed");
+            }
+            else
+            {
+                string Text(string name) => window.Controls[name].Text;
+                var actions = window.Controls.OfType<Button>().Where(b => b.Text.Length > 0).Select(b => $"[{b.Text}{(b.Enabled ? "" : ", disabled")}]");
+                Console.WriteLine($"[window] \"{window.Text}\" {window.Status}: top \"{Text("TopLabel")}\", status \"{Text("StatusLabel")}\", "
+                    + $"buttons [{Text("LeftLabel")}] [{Text("MiddleLabel")}] [{Text("RightLabel")}] {string.Join(" ", actions)}, "
+                    + $"\"{Text("DoorLabel")}\", message \"{Text("MessageLabel")}\"");
+            }
+            if (GardeDexDefinition.GlobalUnhandledCalls != missed)
+            {
+                Console.WriteLine($"Missed calls {GardeDexDefinition.GlobalUnhandledCalls}; toolbar button title \"{toolbar.Title}\"");
+            }
+        }
+
+        /// <summary>
+        /// Sends the button what a left click sends it (0: nothing): ButtonController acts on the mouse going down and
+        /// up, which PerformClick does not raise.
+        /// </summary>
+        private static void Press(Form window, string name, int down, int up)
+        {
+            var button = window.Controls[name];
+            foreach (var message in new[] { down, up }.Where(m => m != 0))
+            {
+                var m = Message.Create(button.Handle, message, (IntPtr)(message == down ? 1 : 0), (IntPtr)((10 << 16) | 10));
+                button.WindowTarget.OnMessage(ref m);
+            }
+        }
+
+        private static string[] EventLines()
+        {
+            var path = Path.Combine(SiteFolder.Path, "events.log");
+            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+        }
+
+        /// <summary>
+        /// Runs the UI thread's messages until the condition (if any) holds or the time is up.
+        /// </summary>
+        private static void Pump(Func<bool> condition, double seconds = 10)
+        {
+            var watch = Stopwatch.StartNew();
+            while (condition == null || !condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                {
+                    if (condition != null)
+                        Console.WriteLine($"(not within {seconds} s)");
+                    return;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
             }
         }
 

@@ -44,6 +44,12 @@ namespace SmartClient
                 case "callhistory":
                     CallHistoryJob.Run(CreateDefinition(DoorStations.DefinitionType), options);
                     return 0;
+                case "options":
+                    OptionsJob.Run(CreateDefinition(DoorStations.DefinitionType), options);
+                    return 0;
+                case "callwindow":
+                    DoorStations.RunCallWindow(options);
+                    return 0;
                 default:
                     Console.WriteLine("unknown command: " + args[1]);
                     return 2;

@@ -200,6 +200,7 @@ namespace GardeDex.Tests
             var done = new TaskCompletionSource<bool>();
             var thread = new Thread(() =>
             {
+                MonoWinForms.PostToThisThread();
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 SynchronizationContext.Current.Post(async state =>
                 {

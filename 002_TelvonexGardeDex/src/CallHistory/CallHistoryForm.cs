@@ -73,7 +73,7 @@ namespace Telvonex.GardeDex.CallHistory
                 if (property.IsBrowsable)
                 {
                     grid.Columns.Add(typeof(Image).IsAssignableFrom(property.PropertyType)
-                        ? new DataGridViewImageColumn { DataPropertyName = property.Name, ImageLayout = DataGridViewImageCellLayout.Zoom, Name = property.Name }
+                        ? new DataGridViewImageColumn { DataPropertyName = property.Name, Name = property.Name }
                         : new DataGridViewTextBoxColumn { DataPropertyName = property.Name, Name = property.Name });
                 }
             }
@@ -89,11 +89,26 @@ namespace Telvonex.GardeDex.CallHistory
         internal Task Reloading { get; private set; }
 
         /// <summary>
-        /// Reads the calls of every door station and the lock open times again, then shows them.
+        /// Reads the calls of every door station and the lock open times again in the background, then
+        /// shows them on the window's thread.
         /// </summary>
         internal void Reload()
         {
-            Reloading = ReloadAsync();
+            statusLabel.Text = Resources.UpdatingCallHistory;
+            statusLabel.ForeColor = ForeColor;
+            statusLabel.Visible = true;
+            Reloading = Task.Run(async () =>
+            {
+                var errors = new List<string>();
+                var rows = await ReadRowsAsync(errors);
+                Invoke((Action)(() =>
+                {
+                    grid.DataSource = rows;
+                    statusLabel.Text = string.Join(Environment.NewLine, errors);
+                    statusLabel.ForeColor = themeController.GetTelvonexRed();
+                    statusLabel.Visible = errors.Count > 0;
+                }));
+            });
         }
 
         /// <summary>
@@ -119,15 +134,14 @@ namespace Telvonex.GardeDex.CallHistory
                 date, data.TimeString, data.Duration.ToString(@"hh\:mm\:ss"), station, data);
         }
 
-        private async Task ReloadAsync()
+        /// <summary>
+        /// The rows of all door stations, newest first; a station that cannot be read adds its error.
+        /// </summary>
+        private static async Task<List<CallHistoryDataStruct>> ReadRowsAsync(List<string> errors)
         {
-            statusLabel.Text = Resources.UpdatingCallHistory;
-            statusLabel.ForeColor = ForeColor;
-            statusLabel.Visible = true;
-            var errors = new List<string>();
             var rows = new List<CallHistoryDataStruct>();
             var alarmHistoryController = new AlarmHistoryController();
-            await Task.Run(() => alarmHistoryController.ReloadClientAlarms(EventLinesToLoad, null));
+            alarmHistoryController.ReloadClientAlarms(EventLinesToLoad, null);
             foreach (var station in GardeDexDefinition.GetDoorStationInfo(false))
             {
                 try
@@ -143,10 +157,7 @@ namespace Telvonex.GardeDex.CallHistory
                 }
             }
 
-            grid.DataSource = rows.OrderByDescending(row => row.CallHistoryData.StartDate).ToList();
-            statusLabel.Text = string.Join(Environment.NewLine, errors);
-            statusLabel.ForeColor = themeController.GetTelvonexRed();
-            statusLabel.Visible = errors.Count > 0;
+            return rows.OrderByDescending(row => row.CallHistoryData.StartDate).ToList();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Telvonex.GardeDex.Options
     /// </summary>
     internal class DoorStationOptionsDialogUserControl : UserControl
     {
-        private readonly TableLayoutPanel layoutPanel = new TableLayoutPanel { AutoSize = true, ColumnCount = 2 };
+        private readonly FlowLayoutPanel layoutPanel = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.TopDown, WrapContents = false };
         private readonly ToolTip toolTip = new ToolTip();
         private readonly CheckBox checkUsePlugin = new CheckBox { Name = "checkUsePlugin", AutoSize = true, Text = Resources.CheckUsePlugin };
         private readonly CheckBox checkAutoCloseOnDecline = new CheckBox { Name = "checkAutoCloseOnDecline", AutoSize = true, Text = Resources.CheckAutoCloseOnDecline };
@@ -42,9 +42,7 @@ namespace Telvonex.GardeDex.Options
             AddRow(checkBoxExtended);
             AddRow(new Label { AutoSize = true, Text = Resources.labelExtendedTime }, numericExtendedTime);
             AddRow(labelRingtone);
-            var ringtonePanel = new FlowLayoutPanel { AutoSize = true };
-            ringtonePanel.Controls.AddRange(new Control[] { buttonSetNewRingTone, buttonSetDefaultRingtone, checkPlayLoop });
-            AddRow(ringtonePanel);
+            AddRow(buttonSetNewRingTone, buttonSetDefaultRingtone, checkPlayLoop);
             AddRow(new Label { AutoSize = true, MaximumSize = new System.Drawing.Size(400, 0), Text = Resources.NotificationCallFilteringWarning });
             AddRow(textBoxCallExtensions);
             AddRow(buttonSimulateCall);
@@ -94,17 +92,11 @@ namespace Telvonex.GardeDex.Options
             base.Dispose(disposing);
         }
 
-        private void AddRow(Control control, Control value = null)
+        private void AddRow(params Control[] controls)
         {
-            layoutPanel.Controls.Add(control);
-            if (value == null)
-            {
-                layoutPanel.SetColumnSpan(control, 2);
-            }
-            else
-            {
-                layoutPanel.Controls.Add(value);
-            }
+            var row = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
+            row.Controls.AddRange(controls);
+            layoutPanel.Controls.Add(row);
         }
 
         private void ShowOptions()

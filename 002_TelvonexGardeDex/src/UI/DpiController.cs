@@ -6,7 +6,7 @@ namespace Telvonex.GardeDex.UI
     {
         public float GetDpiSettings()
         {
-            var graphics = System.Drawing.Graphics.FromHwnd(System.Diagnostics.Process.GetProcessById(0).MainWindowHandle);
+            var graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
             var dpiX = graphics.DpiX;
             var dpiY = graphics.DpiY;
 
