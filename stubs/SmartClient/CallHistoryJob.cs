@@ -4,7 +4,6 @@
 // presses it again with the station unreachable, and last it turns the ShowCallHistoryButton option off and loads the
 // plug-in again, whose button is then hidden (the option is turned back on at the end).
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -36,8 +35,7 @@ namespace SmartClient
             Print(plugin, button);
             var hold = TimeSpan.FromSeconds(double.Parse(options.Get("hold") ?? "0"));
 
-            var server = new DoorStationServer(int.Parse(options.Get("station-port")), SiteFolder.Path, station.Metadata.FQID.ObjectId);
-            server.Start();
+            var server = DoorStations.StartStation(options.Get("station-port"), station, line => false);
             MakeCalls(server, station);
             foreach (var call in server.Calls)
             {
@@ -91,7 +89,7 @@ namespace SmartClient
 
             server.RingTimeout = TimeSpan.FromSeconds(1);
             server.Ring();
-            Wait(() => server.CurrentCall == null, TimeSpan.FromSeconds(5));
+            Program.Pump(() => server.CurrentCall == null, 5);
 
             id = server.Ring();
             server.Answer(id);
@@ -114,7 +112,7 @@ namespace SmartClient
         /// </summary>
         private static void ShowWindow(CallHistoryForm form, TimeSpan hold)
         {
-            Wait(() => form.Reloading.IsCompleted, TimeSpan.FromSeconds(30));
+            Program.Pump(() => form.Reloading.IsCompleted, 30);
             var status = form.Controls.OfType<Label>().Single();
             var grid = form.Controls.OfType<DataGridView>().Single();
             Console.WriteLine($"[window] \"{form.Text}\", {grid.Rows.Count} row(s)" + (status.Visible ? ", message: " + status.Text : string.Empty));
@@ -126,20 +124,7 @@ namespace SmartClient
                 Console.WriteLine($"[window]   {call,-8}  {door,-11}  {Cell("Date")}  {Cell("Time")}  {Cell("CallDuration")}  {Cell("CameraModelData")}");
             }
             Console.WriteLine("[window] listed");
-            Wait(() => false, hold);
-        }
-
-        /// <summary>
-        /// Runs the UI thread's messages until the condition holds or the time is up.
-        /// </summary>
-        private static void Wait(Func<bool> condition, TimeSpan timeout)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed < timeout)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
+            Program.Pump(null, hold.TotalSeconds);
         }
     }
 }

@@ -7,7 +7,6 @@
 // the same site with no lock output on the door station.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -62,13 +61,7 @@ namespace SmartClient
                 }
             }
 
-            DoorStationServer server = null;
-            if (options.Get("station-port") != null)
-            {
-                server = new DoorStationServer(int.Parse(options.Get("station-port")), SiteFolder.Path, station.Metadata.FQID.ObjectId);
-                server.Logged += line => Console.WriteLine("[door station] " + line);
-                server.Start();
-            }
+            var server = StartStation(options.Get("station-port"), station, line => true);
 
             // The plug-in's call monitoring starts its live metadata sources in the background.
             Thread.Sleep(500);
@@ -134,17 +127,11 @@ namespace SmartClient
             toolbar.Init(null);
             Console.WriteLine($"Toolbar button \"{plugin.Name}\": title \"{toolbar.Title}\"");
 
-            var server = new DoorStationServer(int.Parse(options.Get("station-port")), SiteFolder.Path, station.Metadata.FQID.ObjectId);
             // The window asks for the door and lock state every second: those requests are left out.
-            server.Logged += line =>
-            {
-                if (!line.Contains("check=") && !line.Contains("group=IOPort"))
-                    Console.WriteLine("[door station] " + line);
-            };
+            var server = StartStation(options.Get("station-port"), station, line => !line.Contains("check=") && !line.Contains("group=IOPort"));
             server.RingTimeout = TimeSpan.FromSeconds(double.Parse(options.Get("ring-timeout") ?? "30", CultureInfo.InvariantCulture));
-            server.Start();
             // The plug-in's call monitoring starts its live metadata sources in the background.
-            Pump(null, 0.5);
+            Program.Pump(null, 0.5);
             try
             {
                 foreach (var command in options.GetAll("do"))
@@ -177,48 +164,48 @@ namespace SmartClient
                 case "ring":
                     var previous = window;
                     server.Ring(words.Length > 1 ? words[1] : DoorStationServer.DefaultExtension);
-                    Pump(() => (window = Application.OpenForms.OfType<CallWindow>().LastOrDefault()) != previous && window?.Status == CallStatus.IncomingCall);
+                    Program.Pump(() => (window = Application.OpenForms.OfType<CallWindow>().LastOrDefault()) != previous && window?.Status == CallStatus.IncomingCall);
                     break;
                 case "answer":
                     Press(window, "LeftButton", ButtonDown, ButtonUp);
-                    Pump(() => server.CurrentCallState == "Active" && window.Status == CallStatus.InConversation);
+                    Program.Pump(() => server.CurrentCallState == "Active" && window.Status == CallStatus.InConversation);
                     break;
                 case "mute":
                 case "release":
                     Press(window, "LeftButton", words[0] == "mute" ? ButtonDown : 0, ButtonUp);
-                    Pump(() => server.InputGain == "mute");
+                    Program.Pump(() => server.InputGain == "mute");
                     break;
                 case "unmute":
                 case "talk":
                     Press(window, "LeftButton", ButtonDown, words[0] == "unmute" ? ButtonUp : 0);
-                    Pump(() => server.InputGain != "mute");
+                    Program.Pump(() => server.InputGain != "mute");
                     break;
                 case "open":
                     Press(window, "MiddleButton", ButtonDown, ButtonUp);
-                    Pump(() => EventLines().Length > eventCount, 3);
+                    Program.Pump(() => EventLines().Length > eventCount, 3);
                     Console.WriteLine(EventLines().Length > eventCount ? "[window] the door opener was used" : "[window] the open door button did nothing");
                     break;
                 case "extended":
                     ((Button)window.Controls["ExtendedButton"]).PerformClick();
-                    Pump(() => EventLines().Length > eventCount, 3);
+                    Program.Pump(() => EventLines().Length > eventCount, 3);
                     break;
                 case "action":
                     window.Controls.OfType<Button>().Single(b => b.Text == words[1]).PerformClick();
-                    Pump(() => EventLines().Length > eventCount, 3);
+                    Program.Pump(() => EventLines().Length > eventCount, 3);
                     break;
                 case "hangup":
                     Press(window, "RightButton", ButtonDown, ButtonUp);
-                    Pump(() => server.CurrentCall == null && (window.IsDisposed || window.Status == CallStatus.TerminatedCall));
+                    Program.Pump(() => server.CurrentCall == null && (window.IsDisposed || window.Status == CallStatus.TerminatedCall));
                     break;
                 case "missed":
-                    Pump(() => GardeDexDefinition.GlobalUnhandledCalls > missed, server.RingTimeout.TotalSeconds + 10);
+                    Program.Pump(() => GardeDexDefinition.GlobalUnhandledCalls > missed, server.RingTimeout.TotalSeconds + 10);
                     break;
                 case "close":
                     ((Button)window.Controls["CloseButton"]).PerformClick();
                     break;
                 case "hold":
                     Console.WriteLine("[hold]");
-                    Pump(null, double.Parse(words[1], CultureInfo.InvariantCulture));
+                    Program.Pump(null, double.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 default:
                     Console.WriteLine("unknown step: " + command);
@@ -226,7 +213,7 @@ namespace SmartClient
             }
 
             // Lets the window show what the step caused.
-            Pump(null, 0.3);
+            Program.Pump(null, 0.3);
             Console.WriteLine($"[door station] call {server.Calls.FirstOrDefault()?.CallId ?? "-"}: {server.CurrentCallState}, "
                 + $"lock {(server.LockOpen ? "open" : "locked")}, input gain {server.InputGain}");
             EventLines().Skip(eventCount).ToList().ForEach(line => Console.WriteLine("[event log] " + line));
@@ -269,22 +256,24 @@ namespace SmartClient
         }
 
         /// <summary>
-        /// Runs the UI thread's messages until the condition (if any) holds or the time is up.
+        /// Starts the door station stand-in in-process on the port (none without a port) for the station's metadata
+        /// device, printing the lines of its log that are shown.
         /// </summary>
-        private static void Pump(Func<bool> condition, double seconds = 10)
+        public static DoorStationServer StartStation(string port, CameraModelData station, Func<string, bool> shown)
         {
-            var watch = Stopwatch.StartNew();
-            while (condition == null || !condition())
+            if (port == null)
             {
-                if (watch.Elapsed.TotalSeconds > seconds)
-                {
-                    if (condition != null)
-                        Console.WriteLine($"(not within {seconds} s)");
-                    return;
-                }
-                Application.DoEvents();
-                Thread.Sleep(20);
+                return null;
             }
+
+            var server = new DoorStationServer(int.Parse(port), SiteFolder.Path, station.Metadata.FQID.ObjectId);
+            server.Logged += line =>
+            {
+                if (shown(line))
+                    Console.WriteLine("[door station] " + line);
+            };
+            server.Start();
+            return server;
         }
 
         private static void Print(CameraModelData station)

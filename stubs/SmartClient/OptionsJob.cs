@@ -128,10 +128,10 @@ namespace SmartClient
                         // The button opens the file dialog (modal); the "user" types the file's path and presses Open.
                         OnDialog("Open", dialog =>
                         {
-                            Console.WriteLine($"File dialog \"{dialog.Text}\", file types \"{All(dialog).OfType<ComboBox>().First().Text}\": choosing {value}");
-                            var label = All(dialog).OfType<Label>().First(l => l.Text == "File name:");
-                            All(dialog).OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = value;
-                            All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                            Console.WriteLine($"File dialog \"{dialog.Text}\", file types \"{Program.AllControls(dialog).OfType<ComboBox>().First().Text}\": choosing {value}");
+                            var label = Program.AllControls(dialog).OfType<Label>().First(l => l.Text == "File name:");
+                            Program.AllControls(dialog).OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = value;
+                            Program.AllControls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
                         });
                         Find<Button>(control, "buttonSetNewRingTone").PerformClick();
                     }
@@ -140,8 +140,8 @@ namespace SmartClient
                     // The simulate call window is WPF, which cannot run here: the button shows an error (closed with OK).
                     OnDialog("Information", dialog =>
                     {
-                        Console.WriteLine($"Dialog \"{dialog.Text}\": {All(dialog).OfType<Label>().First().Text}");
-                        All(dialog).OfType<Button>().First().PerformClick();
+                        Console.WriteLine($"Dialog \"{dialog.Text}\": {Program.AllControls(dialog).OfType<Label>().First().Text}");
+                        Program.AllControls(dialog).OfType<Button>().First().PerformClick();
                     });
                     Find<Button>(control, "buttonSimulateCall").PerformClick();
                     return false;
@@ -190,13 +190,7 @@ namespace SmartClient
                 };
             }
 
-            DoorStationServer server = null;
-            if (stationPort != null)
-            {
-                server = new DoorStationServer(int.Parse(stationPort), SiteFolder.Path, station.Metadata.FQID.ObjectId);
-                server.Logged += line => Console.WriteLine("[door station] " + line);
-                server.Start();
-            }
+            var server = DoorStations.StartStation(stationPort, station, line => true);
 
             try
             {
@@ -231,7 +225,7 @@ namespace SmartClient
         private static void PrintControls(string title, Control control)
         {
             Console.WriteLine(title + ":");
-            foreach (var child in All(control).Where(c => !(c.Parent is NumericUpDown)).Where(c => c is CheckBox || c is NumericUpDown || c is TextBox || c is Label || c is Button))
+            foreach (var child in Program.AllControls(control).Where(c => !(c.Parent is NumericUpDown)).Where(c => c is CheckBox || c is NumericUpDown || c is TextBox || c is Label || c is Button))
             {
                 var state = child is CheckBox check ? (check.Checked ? "[x] " : "[ ] ") : child is NumericUpDown || child is TextBox ? "= " : "";
                 Console.WriteLine($"    {child.GetType().Name} {state}{child.Text.Replace("\n", " ")}" + (child.Enabled ? "" : " (disabled)"));
@@ -241,11 +235,6 @@ namespace SmartClient
         private static T Find<T>(Control control, string name) where T : Control
         {
             return (T)control.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
         }
 
         private static void Screenshot(string file)

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using VideoOS.Platform;
 using VideoOS.Platform.Messaging;
 
@@ -76,6 +77,33 @@ namespace SmartClient
         public static DateTime ParseTime(string text)
         {
             return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+        }
+
+        /// <summary>
+        /// Runs the UI thread's messages until the condition (if any) holds or the time is up.
+        /// </summary>
+        public static void Pump(Func<bool> condition, double seconds = 10)
+        {
+            var watch = Stopwatch.StartNew();
+            while (condition == null || !condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                {
+                    if (condition != null)
+                        Console.WriteLine($"(not within {seconds} s)");
+                    return;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// The control's children, their children, and so on.
+        /// </summary>
+        public static IEnumerable<Control> AllControls(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(AllControls(child)));
         }
     }
 

@@ -1,7 +1,6 @@
 // Example that plays the host client's part (not the real client): the search results' toolbar, whose "create
 // report" button the user presses on the selected results, and (with --auto) a user who fills in the wizard.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -94,7 +93,7 @@ namespace SmartClient
                     }
                     else if (form.AcceptButton is Button ok)
                     {
-                        Console.WriteLine($"[message box] {form.Text}: {string.Join(" ", All(form).OfType<Label>().Select(l => l.Text))}");
+                        Console.WriteLine($"[message box] {form.Text}: {string.Join(" ", Program.AllControls(form).OfType<Label>().Select(l => l.Text))}");
                         ok.PerformClick();
                     }
                 }
@@ -120,7 +119,7 @@ namespace SmartClient
                 }
                 handledItem = item;
                 Console.WriteLine($"[wizard] {item} | camera {Find("cameraNameLabel").Text} | {Find("timestampLabel").Text}");
-                var snapshots = All(Find("snapshotSelector")).Where(c => c.GetType().Name == "SnapshotControl").ToList();
+                var snapshots = Program.AllControls(Find("snapshotSelector")).Where(c => c.GetType().Name == "SnapshotControl").ToList();
                 for (int i = 0; i < snapshots.Count; i++)
                 {
                     var snapshot = snapshots[i].GetType().GetProperty("Snapshot").GetValue(snapshots[i]);
@@ -135,7 +134,7 @@ namespace SmartClient
                 }
                 foreach (var index in (options.Get("snapshots") ?? ((snapshots.Count - 1) / 2).ToString()).Split(',').Select(int.Parse))
                 {
-                    var box = All(snapshots[index]).First(c => c.Name == "checkBox");
+                    var box = Program.AllControls(snapshots[index]).First(c => c.Name == "checkBox");
                     if (box.Visible && !(bool)box.GetType().GetProperty("IsChecked").GetValue(box))
                     {
                         Console.WriteLine($"[user] checks snapshot {index}");
@@ -143,11 +142,6 @@ namespace SmartClient
                         typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
                     }
                 }
-            }
-
-            private static IEnumerable<Control> All(Control control)
-            {
-                return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -37,14 +36,14 @@ namespace GardeDex.Tests
                     var missed = GardeDexDefinition.GlobalUnhandledCalls;
                     site.Station.RingTimeout = TimeSpan.FromMilliseconds(300);
                     site.Station.Ring();
-                    Wait(() => GardeDexDefinition.GlobalUnhandledCalls > missed);
+                    MonoWinForms.Pump(() => GardeDexDefinition.GlobalUnhandledCalls > missed);
                     var button = definition.WorkSpaceToolbarPlugins.Single().GenerateWorkSpaceToolbarPluginInstance();
                     button.Init(null);
                     Assert.Equal($"Missed Calls ({missed + 1})", button.Title);
 
                     button.Activate();
                     var form = Application.OpenForms.OfType<CallHistoryForm>().Single();
-                    Wait(() => form.Reloading.IsCompleted);
+                    MonoWinForms.Pump(() => form.Reloading.IsCompleted);
                     var rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => (CallHistoryDataStruct)r.DataBoundItem).ToList();
                     Assert.Equal(new[] { CallHistoryForm.DeclinedIcon, CallHistoryForm.AnsweredIcon }, rows.Select(r => r.Icon1));
                     Assert.Equal(new[] { CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorOpenIcon }, rows.Select(r => r.Icon2));
@@ -54,7 +53,7 @@ namespace GardeDex.Tests
                     // Pressed again with the station gone: the open window names the station's error.
                     site.Station.Stop();
                     button.Activate();
-                    Wait(() => form.Reloading.IsCompleted);
+                    MonoWinForms.Pump(() => form.Reloading.IsCompleted);
                     Assert.Contains(Resources.NotAbleToGetData, form.Controls.OfType<Label>().Single().Text);
                     Assert.Same(form, Application.OpenForms.OfType<CallHistoryForm>().Single());
                     form.Close();
@@ -134,19 +133,6 @@ namespace GardeDex.Tests
         private static CallHistoryDataStruct Row(DateTime start, DateTime? stop)
         {
             return CallHistoryForm.CreateRow(Call(start, stop, "Terminated"), Station, new DateTime[0], Today);
-        }
-
-        /// <summary>
-        /// Runs the UI thread's messages until the condition holds (at most 10 s).
-        /// </summary>
-        private static void Wait(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
         }
     }
 }

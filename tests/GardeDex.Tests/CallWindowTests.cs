@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Telvonex.GardeDex;
@@ -34,38 +32,38 @@ namespace GardeDex.Tests
             {
                 var toolbar = definition.WorkSpaceToolbarPlugins.Single().GenerateWorkSpaceToolbarPluginInstance();
                 toolbar.Init(null);
-                Pump(() => false, 0.5);
+                MonoWinForms.Pump(() => false, 0.5);
 
                 site.Station.Ring("7");
                 CallWindow window = null;
-                Pump(() => (window = Application.OpenForms.OfType<CallWindow>().SingleOrDefault())?.Status == CallStatus.IncomingCall);
+                MonoWinForms.Pump(() => (window = Application.OpenForms.OfType<CallWindow>().SingleOrDefault())?.Status == CallStatus.IncomingCall);
                 Assert.Equal("Incoming Call from 'A8105-E [7]'!", window.Controls["TopLabel"].Text);
 
                 Press(window, "LeftButton");
-                Pump(() => site.Station.CurrentCallState == "Active" && window.Status == CallStatus.InConversation);
+                MonoWinForms.Pump(() => site.Station.CurrentCallState == "Active" && window.Status == CallStatus.InConversation);
                 Press(window, "LeftButton");
-                Pump(() => site.Station.InputGain == "mute");
+                MonoWinForms.Pump(() => site.Station.InputGain == "mute");
                 // The window records the mute once the station's answer is in.
-                Pump(() => false, 0.3);
+                MonoWinForms.Pump(() => false, 0.3);
                 Press(window, "LeftButton");
-                Pump(() => site.Station.InputGain == "6");
+                MonoWinForms.Pump(() => site.Station.InputGain == "6");
 
                 Press(window, "MiddleButton");
-                Pump(() => site.Station.LockOpen);
+                MonoWinForms.Pump(() => site.Station.LockOpen);
                 Assert.EndsWith("\tDoor lock\tOutput Activated", File.ReadAllLines(Path.Combine(site.Folder, "events.log")).Single());
 
                 // Hanging up ends the call; the window closes (EnableAutoCloseOnDecline is on by default).
                 Press(window, "RightButton");
-                Pump(() => site.Station.CurrentCall == null && window.IsDisposed);
+                MonoWinForms.Pump(() => site.Station.CurrentCall == null && window.IsDisposed);
                 Assert.Equal("Terminated", site.Station.Calls.Single().CallStateReason);
 
                 // A call nobody answers is missed: the count and the toolbar title follow, the window shows the end.
                 var missed = GardeDexDefinition.GlobalUnhandledCalls;
                 site.Station.RingTimeout = TimeSpan.FromSeconds(1);
                 site.Station.Ring();
-                Pump(() => GardeDexDefinition.GlobalUnhandledCalls == missed + 1);
+                MonoWinForms.Pump(() => GardeDexDefinition.GlobalUnhandledCalls == missed + 1);
                 window = Application.OpenForms.OfType<CallWindow>().Single();
-                Pump(() => window.Status == CallStatus.TerminatedCall);
+                MonoWinForms.Pump(() => window.Status == CallStatus.TerminatedCall);
                 Assert.Equal("Call has ended", window.Controls["StatusLabel"].Text);
                 Assert.Equal($"Missed Calls ({missed + 1})", toolbar.Title);
                 window.Close();
@@ -147,22 +145,6 @@ namespace GardeDex.Tests
         private static void Press(Form window, string name)
         {
             Press(window.Controls[name]);
-        }
-
-        /// <summary>
-        /// Runs the UI thread's messages until the condition holds; fails after 10 s (or just waits the given time).
-        /// </summary>
-        private static void Pump(Func<bool> condition, double seconds = 10, [CallerLineNumber] int line = 0)
-        {
-            for (var watch = Stopwatch.StartNew(); !condition(); Thread.Sleep(20))
-            {
-                if (watch.Elapsed.TotalSeconds > seconds)
-                {
-                    Assert.True(seconds < 10, "timed out at line " + line);
-                    return;
-                }
-                Application.DoEvents();
-            }
         }
     }
 }

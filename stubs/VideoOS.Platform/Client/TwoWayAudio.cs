@@ -1,6 +1,5 @@
 // Stand-in for the host SDK (not the real SDK): the client's two-way audio with a device's speaker and microphone.
 using System;
-using System.Net;
 
 namespace VideoOS.Platform.Client
 {
@@ -28,25 +27,7 @@ namespace VideoOS.Platform.Client
                 throw new MIPException("No speaker or microphone for two-way audio");
             }
 
-            var request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(address), "standin/answer"));
-            request.Timeout = 10000;
-            hardware.Properties.TryGetValue("UserName", out var user);
-            hardware.Properties.TryGetValue("Password", out var password);
-            if (user != null)
-            {
-                request.Credentials = new NetworkCredential(user, password);
-            }
-
-            try
-            {
-                using (request.GetResponse())
-                {
-                }
-            }
-            catch (WebException e)
-            {
-                throw new MIPException("Two-way audio with " + device.Name + " could not start: " + e.Message, e);
-            }
+            HardwareRequest.Get(hardware, address, "standin/answer", "Two-way audio with " + device.Name + " could not start");
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host SDK (not the real SDK): the recording server's commands (output trigger).
 using System;
 using System.Linq;
-using System.Net;
 using VideoOS.Platform.Login;
 
 namespace VideoOS.Platform.SDK.Proxy.RecorderServices
@@ -49,27 +48,8 @@ namespace VideoOS.Platform.SDK.Proxy.RecorderServices
             }
 
             var milliseconds = (duration?.MicroSeconds ?? 0) / 1000;
-            var url = new Uri(new Uri(address), "telvonex-cgi/io/port.cgi?pulse=" + (channelNumber + 1) + "&duration=" + milliseconds);
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.Timeout = 10000;
-            hardware.Properties.TryGetValue("UserName", out var user);
-            hardware.Properties.TryGetValue("Password", out var password);
-            if (user != null)
-            {
-                request.Credentials = new NetworkCredential(user, password);
-            }
-
-            try
-            {
-                using (request.GetResponse())
-                {
-                }
-            }
-            catch (WebException e)
-            {
-                throw new MIPException("Output " + output.Name + " could not be triggered: " + e.Message, e);
-            }
-
+            HardwareRequest.Get(hardware, address, "telvonex-cgi/io/port.cgi?pulse=" + (channelNumber + 1) + "&duration=" + milliseconds,
+                "Output " + output.Name + " could not be triggered");
             EventLog.Append(output, "Output Activated");
         }
 
