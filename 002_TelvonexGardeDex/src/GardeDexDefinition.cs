@@ -116,7 +116,8 @@ namespace Telvonex.GardeDex
             settingsPanelPlugins ?? (settingsPanelPlugins = new List<SettingsPanelPlugin> { new TelvonexIntercomSettingsPanelPlugin() });
 
         /// <summary>
-        /// A call from the station opens its call window when the popup option is on; a call that rang until the
+        /// A call from the station opens its call window when the popup option is on and its extension passes the
+        /// call extension filter (an empty filter lets every call through); a call that rang until the
         /// station gave up (NoAnswer) is missed, and the call history buttons' titles follow the count.
         /// </summary>
         private static void WatchCalls(CameraModelData station)
@@ -128,7 +129,9 @@ namespace Telvonex.GardeDex
 
             service.OnCallStateChanged += (sender, e) =>
             {
-                if (service.CallStateChangeReason == CallStateChangeReason.Initiated && ConfigStore.Options.EnablePluginPopup)
+                var filters = ConfigStore.Options.CallExtensionFilters;
+                if (service.CallStateChangeReason == CallStateChangeReason.Initiated && ConfigStore.Options.EnablePluginPopup
+                    && (filters.Count == 0 || filters.Any(filter => filter.Extension == service.ActiveCallExtension)))
                 {
                     if (uiContext == null)
                     {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Telvonex.ApplicationTracking.Client.BusinessObjects.General;
 using Telvonex.GardeDex;
 using Telvonex.GardeDex.UI;
 using Telvonex.GardeDex.Vapix;
@@ -58,14 +59,20 @@ namespace GardeDex.Tests
                 Assert.Equal("Terminated", site.Station.Calls.Single().CallStateReason);
 
                 // A call nobody answers is missed: the count and the toolbar title follow, the window shows the end.
+                // With a saved call extension filter, only a call from a listed extension opens the window.
+                GardeDexDefinition.ConfigStore.Options.CallExtensionFilters = new[] { "2", "5" }
+                    .Select(extension => new CallExtension { Extension = extension }).ToList();
                 var missed = GardeDexDefinition.GlobalUnhandledCalls;
                 site.Station.RingTimeout = TimeSpan.FromSeconds(1);
-                site.Station.Ring();
+                site.Station.Ring("7");
                 MonoWinForms.Pump(() => GardeDexDefinition.GlobalUnhandledCalls == missed + 1);
+                Assert.Empty(Application.OpenForms.OfType<CallWindow>());
+                site.Station.Ring("5");
+                MonoWinForms.Pump(() => GardeDexDefinition.GlobalUnhandledCalls == missed + 2);
                 window = Application.OpenForms.OfType<CallWindow>().Single();
                 MonoWinForms.Pump(() => window.Status == CallStatus.TerminatedCall);
                 Assert.Equal("Call has ended", window.Controls["StatusLabel"].Text);
-                Assert.Equal($"Missed Calls ({missed + 1})", toolbar.Title);
+                Assert.Equal($"Missed Calls ({missed + 2})", toolbar.Title);
                 window.Close();
             }
             finally
