@@ -391,7 +391,8 @@ namespace DoorStation
                         }
                         if (!call.IsEnded)
                         {
-                            Change(call, "Terminated", "Terminated");
+                            // A call still ringing is declined: reason Denied.
+                            Change(call, "Terminated", call.CallState == "Calling" ? "Denied" : "Terminated");
                         }
                         body = "{}";
                         return 200;

@@ -5,7 +5,7 @@ namespace DoorStation
 {
     /// <summary>
     /// A call of the station. Values are the literals the station reports: CallState Calling/Active/Terminated,
-    /// CallStateReason Initiated/AcceptedByRemote/Terminated/NoAnswer, Direction Outgoing (the station calls the VMS).
+    /// CallStateReason Initiated/AcceptedByRemote/Terminated/Denied/NoAnswer, Direction Outgoing (the station calls the VMS).
     /// </summary>
     public class StationCall
     {

@@ -1,8 +1,8 @@
 // Example that plays the host client's part (not the real client): the door station plug-in's call history. With the
-// door station stand-in in-process it makes a few calls (answered; missed; answered, with the door opened through the
-// host), shows the toolbar button, presses it as the client does and prints the rows of the call history window; it
-// presses it again with the station unreachable, and last it turns the ShowCallHistoryButton option off and loads the
-// plug-in again, whose button is then hidden (the option is turned back on at the end).
+// door station stand-in in-process it makes a few calls (answered; declined while ringing; missed; answered, with the
+// door opened through the host), shows the toolbar button, presses it as the client does and prints the rows of the
+// call history window; it presses it again with the station unreachable, and last it turns the ShowCallHistoryButton
+// option off and loads the plug-in again, whose button is then hidden (the option is turned back on at the end).
 using System;
 using System.IO;
 using System.Linq;
@@ -75,8 +75,9 @@ namespace SmartClient
         }
 
         /// <summary>
-        /// An answered call, a missed one (nobody answers within the ring time) and an answered one during which the
-        /// operator opens the door (the plug-in's LockControl pulses the lock output through the host).
+        /// An answered call, a declined one (ended while ringing), a missed one (nobody answers within the ring time) and
+        /// an answered one during which the operator opens the door (the plug-in's LockControl pulses the lock output
+        /// through the host).
         /// </summary>
         private static void MakeCalls(DoorStationServer server, CameraModelData station)
         {
@@ -86,6 +87,8 @@ namespace SmartClient
             server.Answer(id);
             Thread.Sleep(1500);
             callControl.TerminateActiveCallAsync(id).Wait();
+
+            callControl.TerminateActiveCallAsync(server.Ring()).Wait();
 
             server.RingTimeout = TimeSpan.FromSeconds(1);
             server.Ring();

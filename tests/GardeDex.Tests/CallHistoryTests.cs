@@ -33,6 +33,8 @@ namespace GardeDex.Tests
                     site.Station.Answer(answered);
                     await new LockControl(site.Camera).OpenAsync(TimeSpan.FromMilliseconds(200));
                     await new CallControlService(site.Camera).TerminateActiveCallAsync(answered);
+                    // Declined while it rings: not answered.
+                    await new CallControlService(site.Camera).TerminateActiveCallAsync(site.Station.Ring());
                     var missed = GardeDexDefinition.GlobalUnhandledCalls;
                     site.Station.RingTimeout = TimeSpan.FromMilliseconds(300);
                     site.Station.Ring();
@@ -45,8 +47,8 @@ namespace GardeDex.Tests
                     var form = Application.OpenForms.OfType<CallHistoryForm>().Single();
                     MonoWinForms.Pump(() => form.Reloading.IsCompleted);
                     var rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => (CallHistoryDataStruct)r.DataBoundItem).ToList();
-                    Assert.Equal(new[] { CallHistoryForm.DeclinedIcon, CallHistoryForm.AnsweredIcon }, rows.Select(r => r.Icon1));
-                    Assert.Equal(new[] { CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorOpenIcon }, rows.Select(r => r.Icon2));
+                    Assert.Equal(new[] { CallHistoryForm.DeclinedIcon, CallHistoryForm.DeclinedIcon, CallHistoryForm.AnsweredIcon }, rows.Select(r => r.Icon1));
+                    Assert.Equal(new[] { CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorOpenIcon }, rows.Select(r => r.Icon2));
                     Assert.All(rows, r => Assert.Equal(Resources.Today, r.Date));
                     Assert.Equal("Call History", button.Title);
 
@@ -70,6 +72,7 @@ namespace GardeDex.Tests
         [InlineData("Terminated", true)]
         [InlineData("AcceptedByRemote", true)]
         [InlineData("NoAnswer", false)]
+        [InlineData("Denied", false)]
         [InlineData("Initiated", false)]
         public void CreateRow_AnsweredWhenTheCallWasAccepted(string reason, bool answered)
         {

@@ -105,7 +105,7 @@ namespace GardeDex.Tests
             Assert.Equal(CallState.Calling, (await callService.GetCallStateDataAsync(callId)).CallState);
 
             await callService.TerminateActiveCallAsync();
-            Assert.Equal("Terminated", site.Station.Calls[0].CallStateReason);
+            Assert.Equal("Denied", site.Station.Calls[0].CallStateReason);
             Assert.Equal(string.Empty, await callService.GetActiveCallIdAsync());
         }
 

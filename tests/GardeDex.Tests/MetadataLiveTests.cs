@@ -39,7 +39,7 @@ namespace GardeDex.Tests
 
             await new CallControlService(site.Camera).TerminateActiveCallAsync(callId);
             Assert.True(changes.TryTake(out var end, 5000));
-            Assert.Equal($"{callId} Outgoing 42 Terminated", end);
+            Assert.Equal($"{callId} Outgoing 42 Denied", end);
 
             // Closing the monitor cancels the live search, which then ends.
             MetadataCallStateMonitor.Close();
