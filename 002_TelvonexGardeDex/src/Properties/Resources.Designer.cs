@@ -1326,6 +1326,15 @@ namespace Telvonex.GardeDex.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Show debug.
+        /// </summary>
+        public static string TestCallShowDebug {
+            get {
+                return ResourceManager.GetString("TestCallShowDebug", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Test Call.
         /// </summary>
         public static string TestCallWindowsTitle {

@@ -28,7 +28,6 @@ namespace Telvonex.GardeDex.SimulateCall
             // Subscribed before GetPopulatedList, so an event raised while populating is also
             // shown.
             simulateCallHandler.EventServerEvent += SimulateCallHandler_EventServerEvent;
-            TextBoxFilter.TextChanged += TextBoxFilter_TextChanged;
             TextBoxFilter.PreviewMouseDown += Filter_PreviewMouseDown;
             simulateCallHandler.GetPopulatedList(CameraNameList);
             simulateCallHandler.LogOutputEvent += LogOutputEvent;
@@ -38,6 +37,8 @@ namespace Telvonex.GardeDex.SimulateCall
             currentGridSize = 250;
 
             SetupUi();
+            // Subscribed after SetupUi, so its placeholder text does not filter the list.
+            TextBoxFilter.TextChanged += TextBoxFilter_TextChanged;
         }
 
         public void WindowSizeChanged(object sender, System.EventArgs e)
@@ -86,6 +87,8 @@ namespace Telvonex.GardeDex.SimulateCall
             TextBoxFilter.Text = Properties.Resources.ButtonFilter;
             ErrorInfoImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Info_32x32);
             ErrorInfoCloseButtonImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
+            ButtonResetImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
+            InfoCloseButtonImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
         }
 
         private void SimulateCallHandler_EventServerEvent(object sender, EventArgs e)
