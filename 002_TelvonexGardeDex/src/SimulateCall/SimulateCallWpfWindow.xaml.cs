@@ -87,8 +87,7 @@ namespace Telvonex.GardeDex.SimulateCall
             TextBoxFilter.Text = Properties.Resources.ButtonFilter;
             ErrorInfoImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Info_32x32);
             ErrorInfoCloseButtonImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
-            ButtonResetImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
-            InfoCloseButtonImage.Source = ImageHelper.ToBitmapImage(Properties.Resources.Clear12x12);
+            ButtonResetImage.Source = InfoCloseButtonImage.Source = ErrorInfoCloseButtonImage.Source;
         }
 
         private void SimulateCallHandler_EventServerEvent(object sender, EventArgs e)
