@@ -34,6 +34,8 @@ namespace SearchAgents.Tests
 
         public SearchDefinition Search { get; }
 
+        public SearchSortOrder SortOrder { get; set; }
+
         public Host(string agentTypeName, string site = null)
         {
             SiteFolder.Open(site ?? SampleSite);
@@ -75,7 +77,7 @@ namespace SearchAgents.Tests
             Results.Clear();
             var cameras = cameraNames.Select(n => Configuration.Instance.GetItemsByKind(Kind.Camera).First(c => c.Name == n));
             Search.StartSearch(new SearchInput(Guid.NewGuid(), new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc),
-                new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc), cameras), CancellationToken.None);
+                new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc), cameras) { SortOrder = SortOrder }, CancellationToken.None);
             return Results.ToList();
         }
 

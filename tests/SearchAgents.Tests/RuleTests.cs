@@ -2,13 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Telvonex.OptimizerCommon.Metadata;
 using Telvonex.OptimizerCommon.Metadata.EventSearch;
+using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
 using Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
+using Telvonex.SearchAgents;
 using Telvonex.SearchAgents.Container;
 using Telvonex.SearchAgents.Filters;
 using Telvonex.SearchAgents.Lpv;
 using Telvonex.SearchAgents.Metadata;
+using VideoOS.Platform;
+using VideoOS.Platform.Search;
 using VideoOS.Platform.Search.FilterValues;
 using Xunit;
 
@@ -69,7 +74,7 @@ namespace SearchAgents.Tests
         }
 
         [Fact]
-        public void LicencePlateSearch_GroupsReadsOfOneCarIntoItsBestRead()
+        public async Task LicencePlateSearch_GroupsReadsOfOneCarIntoItsBestRead()
         {
             var site = Host.SiteWithFrames("Gate",
                 (At(8, 0, 1), Host.Event("VMMCR", At(8, 0, 1), ("carID", "5"), ("text", "AB1"))),
@@ -77,12 +82,24 @@ namespace SearchAgents.Tests
                 (At(8, 0, 3), Host.Event("VMMCR", At(8, 0, 3), ("carID", "5"), ("text", "AB123"))),
                 (At(8, 0, 4), Host.Event("VMMCR", At(8, 0, 4), ("carID", "6"), ("text", "CD456"))),
                 (At(8, 0, 5), Host.Event("ALPV.AllPlates", At(8, 0, 5), ("text", "EF789"))),
-                (At(8, 0, 6), Host.Event("ALPV.AllPlates", At(8, 0, 6), ("text", "EF789"))));
+                (At(8, 0, 6), Host.Event("ALPV.AllPlates", At(8, 0, 6), ("text", "EF789"))),
+                (At(8, 0, 7), "<tt:MetadataStream xmlns:tt=\"http://www.onvif.org/ver10/schema\" xmlns:wsnt=\"http://docs.oasis-open.org/wsn/b-2\">" +
+                    "<tt:Event><wsnt:NotificationMessage><wsnt:Message/></wsnt:NotificationMessage></tt:Event></tt:MetadataStream>"));
 
-            var results = new Host("LpvSearchAgentPlugin", site).Run("Gate").OrderBy(r => r.TriggerTime).ToList();
+            var host = new Host("LpvSearchAgentPlugin", site);
+            var results = host.Run("Gate").OrderBy(r => r.TriggerTime).ToList();
 
             Assert.Equal(new[] { "AB123", "CD456", "EF789", "EF789" }, results.Select(r => r.Title));
             Assert.Equal(At(8, 0, 1), results[0].TriggerTime);
+            Assert.Empty(host.Errors);
+
+            // Read oldest first, the best read of a car also keeps the time the car was first seen.
+            var searcher = new LpvEventSearcher(LpvAcapList.GetList()) { EventRules = LpvAcapList.GetList().Select(a => new EventRule("LPR", a.EventTopic, null, null)).ToList() };
+            var matches = new List<(string text, DateTime time)>();
+            searcher.OnMatch += (s, e) => matches.Add((e.SimpleItems.First(i => i.Name == "text").Value, e.Timestamp));
+            var gate = DeviceItem.GetFirstRelatedMetadataDevice(Configuration.Instance.GetItemsByKind(Kind.Camera).First(c => c.Name == "Gate"));
+            await searcher.StartAsync(new SearchParameters(new List<Item> { gate }, new TimeRange(At(0), At(23)), true));
+            Assert.Equal(At(8, 0, 1), matches.Single(m => m.text == "AB123").time);
         }
 
         [Fact]
@@ -97,6 +114,10 @@ namespace SearchAgents.Tests
             Assert.Equal(new[] { "VMMCR", "ALPRv2" }, LpvAcapList.GetList().Where(a => service.IsAcapCompatible(a, country)).Select(a => a.EventTopic.Split('/').Last()));
             Assert.All(LpvAcapList.GetList(), a => Assert.True(service.IsAcapCompatible(a, new List<CustomSearchFilter>())));
             Assert.Equal("Validation", service.GetMetadataKey(ContainerAcapList.GetList().Single(), SearchFilterType.Validation));
+            Assert.Empty(service.GetFilterStringValues(new SearchCriteria(), country[0], AcapType.Vaxtor));
+
+            // Filters are equal by their Id alone, in hashed collections too.
+            Assert.Contains(new TextSearchFilter { Id = country[0].Id, FilterType = SearchFilterType.Color }, new HashSet<CustomSearchFilter>(country));
         }
 
         [Fact]
@@ -114,7 +135,8 @@ namespace SearchAgents.Tests
 
             Assert.True(mask.IsMatchingRegionSelection(Region(0.5)));
             Assert.False(mask.IsMatchingRegionSelection(Region(0)));
-            Assert.True(mask.IsMatchingRegionSelection(Region(0.5, 32, 16)));
+            Assert.Throws<ArgumentException>(() => mask.IsMatchingRegionSelection(Region(0.5, 32, 16)));
+            Assert.Throws<ArgumentException>(() => mask.IsMatchingRegionSelection(Region(0.5, 16, 32)));
             Assert.Throws<ArgumentException>(() => mask.IsMatchingRegionSelection(Region(0.5, 16, 16)));
         }
     }

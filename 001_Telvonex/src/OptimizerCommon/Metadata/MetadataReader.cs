@@ -50,8 +50,8 @@ namespace Telvonex.OptimizerCommon.Metadata
             lastTimestampList = new ConcurrentDictionary<Item, DateTime>();
 
             var tasks = new List<Task>();
-            // Devices with an empty range or a null device get no task, and CalculateDataRanges
-            // later reports them as empty.
+            // Devices with an empty range or a null device get no task; CalculateDataRanges
+            // later reports the empty ones as empty and leaves the null ones out.
             foreach (var deviceParameters in searchParameters.DeviceParameters
                                                 .Where(d => !d.TimeRange.IsEmpty))
             {
@@ -84,11 +84,12 @@ namespace Telvonex.OptimizerCommon.Metadata
             return Task.Run(() =>
             {
                 var currentDevice = deviceParameters.Device;
+                MetadataPlaybackSource source = null;
                 try
                 {
                     // One playback source per device and task; sources are not shared between
-                    // threads.
-                    MetadataPlaybackSource source = new MetadataPlaybackSource(currentDevice);
+                    // threads, and each is closed when its task ends.
+                    source = new MetadataPlaybackSource(currentDevice);
                     source.Init();
 
                     if (ascendingOrder)
@@ -145,6 +146,10 @@ namespace Telvonex.OptimizerCommon.Metadata
                     // from WhenAll.
                     Log.Error("Failed to retrieve metadata from " + currentDevice.Name, e);
                 }
+                finally
+                {
+                    source?.Close();
+                }
             });
         }
 
@@ -156,7 +161,7 @@ namespace Telvonex.OptimizerCommon.Metadata
         {
             var result = new DataRangeCollection();
 
-            foreach (var parameters in searchParameters.DeviceParameters)
+            foreach (var parameters in searchParameters.DeviceParameters.Where(d => d.Device != null))
             {
                 TimeRange timeRange;
                 // A device that produced no frames, or was skipped as empty, gets TimeRange.Empty.

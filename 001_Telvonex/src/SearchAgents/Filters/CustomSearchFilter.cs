@@ -30,11 +30,10 @@ namespace Telvonex.SearchAgents.Filters
 
         public override int GetHashCode()
         {
-            // Combines FilterType and AllowMultipleValues into the hash, seeded and multiplied
-            // with fixed constants.
+            // Hashes the Id alone, the only thing Equals compares, seeded and multiplied with
+            // fixed constants.
             int hashCode = 1453363595;
-            hashCode = hashCode * -1521134295 + FilterType.GetHashCode();
-            hashCode = hashCode * -1521134295 + AllowMultipleValues.GetHashCode();
+            hashCode = hashCode * -1521134295 + Id.GetHashCode();
             return hashCode;
         }
     }

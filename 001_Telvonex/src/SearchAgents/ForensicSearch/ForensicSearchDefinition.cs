@@ -163,7 +163,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
                     {
                         {"DeviceCount", searchReport.DeviceReports.Count},
                         {"TimeRangeDays", timeRange.Duration.TotalDays},
-                        {"ObjectsPerHour", searchReport.DeviceReports.Average(d => (d.Value.DataRange.Duration.Ticks > 0) ? d.Value.ObjectCount / d.Value.DataRange.Duration.TotalHours : 0)},
+                        {"ObjectsPerHour", searchReport.DeviceReports.Select(d => (d.Value.DataRange.Duration.Ticks > 0) ? d.Value.ObjectCount / d.Value.DataRange.Duration.TotalHours : 0).DefaultIfEmpty().Average()},
                         {"ObjectsPerMatch", (matchCount > 0) ? searchReport.DeviceReports.Sum(d => d.Value.ObjectCount) / matchCount : 0}
                     }
                 );

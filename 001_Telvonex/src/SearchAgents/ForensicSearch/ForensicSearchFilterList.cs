@@ -109,6 +109,14 @@ namespace Telvonex.SearchAgents.ForensicSearch
                     Name = EnumHelper.GetDescription(SearchFilterType.ObjectAvgSpeed),
                     Description = string.Empty,
                 },
+                new SelectionFilter(objectTypeOptions)
+                {
+                    Id = new Guid("3B7FFA89-965C-4896-9C3B-BAD19179EB80"),
+                    FilterType = SearchFilterType.ObjectType,
+                    Name = EnumHelper.GetDescription(SearchFilterType.ObjectType),
+                    Description = string.Empty,
+                    AllowMultipleValues = true
+                },
             };
 
             // Numbering the names fixes the display order, for example "1. Region", "2.

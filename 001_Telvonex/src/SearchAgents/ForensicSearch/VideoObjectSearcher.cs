@@ -30,7 +30,9 @@ namespace Telvonex.SearchAgents.ForensicSearch
         private string selectedSearchSource;
         public event VideoObjectSearch.VideoObjectFoundEventHandler OnMatch;
 
-        public int MatchCount { get; private set; }
+        private int matchCount;
+
+        public int MatchCount => matchCount;
 
         public async Task<VideoObjectSearch.SearchReport> StartAsync(SearchParameters searchParameters, SearchCriteria searchCriteria, CancellationToken ct)
         {
@@ -48,7 +50,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
             // Maps each metadata device to its first related camera so region selections, which
             // are made on cameras, can be matched to objects keyed by metadata device.
             metadataToCameraMap = searchParameters.DeviceParameters.ToDictionary(d => d.Device, d => DeviceItem.GetFirstRelatedCamera(d.Device));
-            MatchCount = 0;
+            matchCount = 0;
 
             // Cached objects are matched first, so results already read in an earlier search are
             // reported before any new reading starts.
@@ -109,7 +111,8 @@ namespace Telvonex.SearchAgents.ForensicSearch
         {
             if (IsMatch(videoObject))
             {
-                MatchCount++;
+                // Readers of several devices raise matches at once, so the count is raised atomically.
+                Interlocked.Increment(ref matchCount);
                 OnMatch?.Invoke(this, new VideoObjectSearch.VideoObjectFoundEventArgs(videoObject, cookie));
             }
         }
@@ -338,11 +341,16 @@ namespace Telvonex.SearchAgents.ForensicSearch
             // match twice.
             if (videoObjectCache.AddIfNotExist(e.VideoObject))
             {
-                if (string.IsNullOrEmpty(selectedSearchSource))
+                // Readers of several devices may get here at once; the lock lets only the first one
+                // fix the search source.
+                lock (videoObjectCache)
                 {
-                    // The first object found fixes the search source; objects from any other
-                    // source are rejected by IsMatch until the cache is reset.
-                    selectedSearchSource = e.VideoObject.Id.Source;
+                    if (string.IsNullOrEmpty(selectedSearchSource))
+                    {
+                        // The first object found fixes the search source; objects from any other
+                        // source are rejected by IsMatch until the cache is reset.
+                        selectedSearchSource = e.VideoObject.Id.Source;
+                    }
                 }
                 HandleNewObject(e.VideoObject, e.Cookie);
             }

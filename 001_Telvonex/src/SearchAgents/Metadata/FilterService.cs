@@ -35,7 +35,8 @@ namespace Telvonex.SearchAgents.Metadata
                 return new List<string> { textFilter.Text };
             }
 
-            if (filter is SelectionFilter selectionFilter)
+            // A selection filter with no value gives an empty list.
+            if (filter is SelectionFilter selectionFilter && filterValue != null)
             {
                 // A selection filter is expected to hold a SelectionFilterValue; otherwise the
                 // cast throws.

@@ -88,7 +88,8 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
                 foreach (XElement eventElement in notifications)
                 {
                     // First throws InvalidOperationException if a notification lacks Topic or
-                    // Message, and this is not caught below.
+                    // Message, and so does Deserialize for a message of another shape; both are
+                    // caught below as parse errors.
                     string topic = eventElement.Descendants(xmlns + "Topic").First().Value;
                     XElement message = eventElement.Descendants(tns1 + "Message").First();
                     XmlSerializer messageSerializer = new XmlSerializer(typeof(SimpleEvent));
@@ -110,7 +111,7 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
                 }
 
             }
-            catch (XmlException exception)
+            catch (Exception exception) when (exception is XmlException || exception is InvalidOperationException)
             {
                 deviceReport = searchReport.DeviceReports[device];
 

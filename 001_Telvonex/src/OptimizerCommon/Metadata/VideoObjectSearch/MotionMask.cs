@@ -39,8 +39,8 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
 
         public bool IsMatchingRegionSelection(RegionSelection selection)
         {
-            // Throws only when both the width and the height differ from 32.
-            if(selection.Size.Width != dimension && selection.Size.Height != dimension)
+            // Throws when the width or the height differs from 32.
+            if(selection.Size.Width != dimension || selection.Size.Height != dimension)
             {
                 throw new ArgumentException("Selection size don't match");
             }

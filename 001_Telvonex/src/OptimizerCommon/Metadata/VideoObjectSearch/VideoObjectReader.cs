@@ -83,33 +83,35 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
 
                 foreach (XElement eventElement in videoAnalytics)
                 {
-                    // First throws if a VideoAnalytics element has no Frame; that
-                    // InvalidOperationException is not caught below.
-                    XElement frameContainer = eventElement.Descendants(tns1 + "Frame").First();
-                    XmlSerializer frameSerializer = new XmlSerializer(typeof(Frame));
-                    Frame frame = (Frame)frameSerializer.Deserialize(frameContainer.CreateReader());
-
-                    // Frames without objects are skipped so CleanupOldObjects always gets a
-                    // non-empty ObjectList.
-                    if (frameContainer.Descendants(tns1 + "Object").Any())
+                    // Every Frame of the element is handled; an element without a Frame adds no
+                    // object frames.
+                    foreach (XElement frameContainer in eventElement.Descendants(tns1 + "Frame"))
                     {
-                        HandleNewFrame(frame, timestamp, device);
+                        XmlSerializer frameSerializer = new XmlSerializer(typeof(Frame));
+                        Frame frame = (Frame)frameSerializer.Deserialize(frameContainer.CreateReader());
 
-                        deviceReport = searchReport.DeviceReports[device];
-                        deviceReport.FrameCount++;
+                        // Frames without objects are skipped so CleanupOldObjects always gets a
+                        // non-empty ObjectList.
+                        if (frameContainer.Descendants(tns1 + "Object").Any())
+                        {
+                            HandleNewFrame(frame, timestamp, device);
 
-                        // HandleNewFrame has already overwritten FrameUtcTime with the recording
-                        // timestamp, so staleness is measured in recording time.
-                        CleanupOldObjects(frame.ObjectList.First().FrameUtcTime, cookie);
-                    }
+                            deviceReport = searchReport.DeviceReports[device];
+                            deviceReport.FrameCount++;
 
-                    var objectTreeElement = frameContainer.Descendants(tns1 + "ObjectTree").FirstOrDefault();
-                    if (objectTreeElement != null)
-                    {
-                        XmlSerializer objectTreeSerializer = new XmlSerializer(typeof(ObjectTree));
-                        ObjectTree objectTree = (ObjectTree)objectTreeSerializer.Deserialize(objectTreeElement.CreateReader());
+                            // HandleNewFrame has already overwritten FrameUtcTime with the recording
+                            // timestamp, so staleness is measured in recording time.
+                            CleanupOldObjects(frame.ObjectList.First().FrameUtcTime, cookie);
+                        }
 
-                        HandleObjectTree(objectTree, device, cookie);
+                        var objectTreeElement = frameContainer.Descendants(tns1 + "ObjectTree").FirstOrDefault();
+                        if (objectTreeElement != null)
+                        {
+                            XmlSerializer objectTreeSerializer = new XmlSerializer(typeof(ObjectTree));
+                            ObjectTree objectTree = (ObjectTree)objectTreeSerializer.Deserialize(objectTreeElement.CreateReader());
+
+                            HandleObjectTree(objectTree, device, cookie);
+                        }
                     }
 
                     deviceReport = searchReport.DeviceReports[device];

@@ -163,6 +163,10 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch.Acap
             }
             else
             {
+                if (bestGuesses[fqid].ContainsKey(carId))
+                {
+                    simpleEvent.Timestamp = bestGuesses[fqid][carId].SimpleEvent.Timestamp;
+                }
                 bestGuesses[fqid][carId] = queueItem;
             }
         }
