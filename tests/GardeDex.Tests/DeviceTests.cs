@@ -162,6 +162,38 @@ namespace GardeDex.Tests
         }
 
         [Fact]
+        public async Task CallHistory_AsksAgainAfterAFailureOrAnEmptyReply()
+        {
+            var history = new CallHistory();
+            // Nothing listens at the other hardware's address yet.
+            await Assert.ThrowsAsync<DriverCommandException>(() => history.GetCallHistoryListAsync(site.OtherCamera));
+
+            // Then a device that answers once with an empty body, then with one call.
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{site.OtherPort}/");
+            listener.Start();
+            var serving = Task.Run(() =>
+            {
+                foreach (var body in new[] { "", "{\"CallStatus\":[{\"CallId\":\"c1\",\"CallState\":\"Terminated\"}]}" })
+                {
+                    var context = listener.GetContext();
+                    var bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                Assert.Empty(await history.GetCallHistoryListAsync(site.OtherCamera));
+                Assert.Equal("c1", Assert.Single(await history.GetCallHistoryListAsync(site.OtherCamera)).CallId);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        [Fact]
         public async Task PollingCallStateService_FollowsACall()
         {
             var callId = site.Station.Ring("5");

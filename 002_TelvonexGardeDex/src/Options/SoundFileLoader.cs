@@ -62,9 +62,9 @@ namespace Telvonex.GardeDex.Options
 
             var folder = filepath == DefaultPath
                 ? new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic))
-                : new DirectoryInfo(filepath);
+                : new FileInfo(filepath).Directory;
 
-            OpenFileDialog openFileDialog = new OpenFileDialog()
+            using OpenFileDialog openFileDialog = new OpenFileDialog()
             {
                 InitialDirectory = folder.FullName,
                 Filter = Resources.FileFilterWav,
@@ -75,7 +75,7 @@ namespace Telvonex.GardeDex.Options
             // Cancelling leaves the previous selection unchanged.
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                openFileDialog.OpenFile();
+                openFileDialog.OpenFile().Dispose();
                 filepath = openFileDialog.FileName;
             }
         }

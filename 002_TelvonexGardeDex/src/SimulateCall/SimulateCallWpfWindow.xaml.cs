@@ -100,6 +100,8 @@ namespace Telvonex.GardeDex.SimulateCall
             if (errorMessage == ErrorMessages.EventServerDown)
             {
                 ErrorInfo.Content = Properties.Resources.NoAccessToEventServer;
+                // Removed first, so a repeated event leaves one subscription.
+                CloseInfoButton.Click -= CloseInfoButton_Click;
                 CloseInfoButton.Click += CloseInfoButton_Click;
 
                 ErrorInfoPanel.Visibility = System.Windows.Visibility.Visible;

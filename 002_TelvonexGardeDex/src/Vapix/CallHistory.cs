@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace Telvonex.GardeDex.Vapix
 {
     /// <summary>
-    /// Concurrent callers share one in-flight request; the cached task is cleared on success so the
+    /// Concurrent callers share one in-flight request; a request that has ended is not reused, so the
     /// next call fetches fresh data.
     /// </summary>
     [System.ComponentModel.Localizable(false)]
@@ -18,10 +18,10 @@ namespace Telvonex.GardeDex.Vapix
 
         public Task<List<CallStatusData>> GetCallHistoryListAsync(FQID cameraFQID)
         {
-            if (callHistoryListTask == null)
+            // Only a request still in flight is shared; once it has ended, with data, an empty reply
+            // or a failure, the next call sends a new one.
+            if (callHistoryListTask == null || callHistoryListTask.IsCompleted)
             {
-                // If the request throws, the faulted task stays cached and later calls get the
-                // same failure.
                 callHistoryListTask = InitateAsync(cameraFQID);
             }
             return callHistoryListTask;
@@ -39,8 +39,7 @@ namespace Telvonex.GardeDex.Vapix
 
             if (string.IsNullOrEmpty(responseBody))
             {
-                // An empty reply returns an empty list without clearing the cached task, so later
-                // calls return this same list.
+                // An empty reply returns an empty list; the next call asks the station again.
                 return callHistoryList;
             }
 

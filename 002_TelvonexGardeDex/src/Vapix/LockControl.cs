@@ -87,7 +87,8 @@ namespace Telvonex.GardeDex.Vapix
 
         public void Dispose()
         {
-            this.recorderCommandService.Dispose();
+            // Null when the constructor stopped at a definition error.
+            this.recorderCommandService?.Dispose();
         }
 
         public async Task OpenAsync(TimeSpan duration)

@@ -144,8 +144,13 @@ namespace Telvonex.GardeDex.Vapix
             }
             catch (Exception)
             {
-                // On failure the lookup table is emptied before rethrowing, so later lookups
-                // report no service rather than a stale one.
+                // On failure the services are disposed and the lookup table is emptied before
+                // rethrowing, so later lookups report no service rather than a stale one.
+                foreach (var service in this.callStateServices.Values)
+                {
+                    service.Dispose();
+                }
+
                 this.callStateServices.Clear();
                 throw;
             }
