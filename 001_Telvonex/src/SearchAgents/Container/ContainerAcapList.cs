@@ -13,7 +13,7 @@ namespace Telvonex.SearchAgents.Container
     {
         public static List<AcapDefinition> GetList()
         {
-            const string Tag = "tnsaxis:CameraApplicationPlatform/";
+            const string TopicPrefix = "tnsaxis:CameraApplicationPlatform/";
 
             // Translates raw validation values "1" to "3" into the same labels that the confidence
             // filter options use; both lists must change together.
@@ -21,7 +21,7 @@ namespace Telvonex.SearchAgents.Container
 
             return new List<AcapDefinition>
             {
-                new AcapDefinition(AcapType.VaxtorContainer, $"{Tag}Analysis/Container", new List<IAcapFilterDefinition>
+                new AcapDefinition(AcapType.VaxtorContainer, $"{TopicPrefix}Analysis/Container", new List<IAcapFilterDefinition>
                 {
                     new ExtendedAcapFilterDefinition(SearchFilterType.ContainerCode, "ContainerCode"),
                     new ExtendedAcapFilterDefinition(SearchFilterType.Owner, "Owner"),

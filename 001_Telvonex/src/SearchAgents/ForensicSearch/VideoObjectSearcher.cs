@@ -22,7 +22,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
     /// </summary>
     internal class VideoObjectSearcher
     {
-        private const double TravelDirectionTreshold = 0.2;
+        private const double TravelDirectionThreshold = 0.2;
         private readonly VideoObjectCache videoObjectCache = new VideoObjectCache();
         private SearchParameters searchParameters;
         private SearchCriteria searchCriteria;
@@ -59,14 +59,14 @@ namespace Telvonex.SearchAgents.ForensicSearch
             var taskList = new List<Task<VideoObjectSearch.SearchReport>>();
             foreach (var deviceParameters in searchParameters.DeviceParameters)
             {
-                var videoObjectSearch = new VideoObjectReader();
-                videoObjectSearch.OnObjectFound += VideoObjectReader_OnObjectFound;
+                var videoObjectReader = new VideoObjectReader();
+                videoObjectReader.OnObjectFound += VideoObjectReader_OnObjectFound;
 
                 var deviceReport = videoObjectCache.GetDeviceReport(deviceParameters.Device);
                 // Each device is read only over the part of its time range not yet covered by its
                 // cached report, so a repeat search reads nothing twice.
                 var sp = new SearchParameters(new List<Item> { deviceParameters.Device }, deviceParameters.TimeRange - deviceReport.DataRange, searchParameters.AscendingOrder, searchParameters.Cookie);
-                taskList.Add(videoObjectSearch.StartAsync(sp, ct));
+                taskList.Add(videoObjectReader.StartAsync(sp, ct));
             }
             // All devices are read in parallel; the reader handlers can run concurrently, so
             // MatchCount and the cache are updated from several tasks at once.
@@ -221,13 +221,13 @@ namespace Telvonex.SearchAgents.ForensicSearch
                         }
                         break;
                     case SearchFilterType.Direction:
-                        var objecDirectionFilter = ((SelectionFilterValue)filterValues.First()).SelectedIds;
-                        if (objecDirectionFilter.Any())
+                        var objectDirectionFilter = ((SelectionFilterValue)filterValues.First()).SelectedIds;
+                        if (objectDirectionFilter.Any())
                         {
                             var objectDirectionIds = GetObjectDirectionIds(videoObject);
                             // Unlike object type, every selected direction must be present, so
                             // choosing Left and Up needs diagonal movement.
-                            if (!objecDirectionFilter.All(s => objectDirectionIds.Contains(s)))
+                            if (!objectDirectionFilter.All(s => objectDirectionIds.Contains(s)))
                             {
                                 return false;
                             }
@@ -275,20 +275,20 @@ namespace Telvonex.SearchAgents.ForensicSearch
 
             // A movement counts only when it is larger than 0.2 in trail coordinates, so small
             // drift reports no direction. Positive Y is Down.
-            if (x > TravelDirectionTreshold)
+            if (x > TravelDirectionThreshold)
             {
                 result.Add(ForensicSearchFilterList.DirectionRightId);
             }
-            else if (x < -TravelDirectionTreshold)
+            else if (x < -TravelDirectionThreshold)
             {
                 result.Add(ForensicSearchFilterList.DirectionLeftId);
             }
 
-            if (y > TravelDirectionTreshold)
+            if (y > TravelDirectionThreshold)
             {
                 result.Add(ForensicSearchFilterList.DirectionDownId);
             }
-            else if (y < -TravelDirectionTreshold)
+            else if (y < -TravelDirectionThreshold)
             {
                 result.Add(ForensicSearchFilterList.DirectionUpId);
             }

@@ -15,18 +15,18 @@ namespace Telvonex.SearchAgents.Lpv
         public static List<CustomSearchFilter> GetList()
         {
             //------------- Direction ------------
-            var directionCamera = new Dictionary<AcapType, string>
+            var movingCloserValues = new Dictionary<AcapType, string>
             {
                 {AcapType.FfGroupCammra, "in" },
                 {AcapType.Vaxtor, "1" }
             };
-            var directionMetada = new Dictionary<AcapType, string>
+            var movingAwayValues = new Dictionary<AcapType, string>
             {
                 {AcapType.FfGroupCammra, "out" },
                 {AcapType.Vaxtor, "-1" }
             };
             // Fixed option IDs, so a saved direction choice keeps its meaning across runs.
-            var carMovingClosed = Guid.Parse("233F0D98-734A-4B13-9126-4BAFE7B5D03A");
+            var carMovingCloser = Guid.Parse("233F0D98-734A-4B13-9126-4BAFE7B5D03A");
             var carMovingAway = Guid.Parse("AA598381-3093-424C-B2DA-85E09AEFC33F");
 
 
@@ -93,7 +93,7 @@ namespace Telvonex.SearchAgents.Lpv
                     Watermark = "Enter a vehicle type ..."
                 },
 
-                new TwoChoicesFilter(new MultiAcapFilterOption(carMovingClosed, "Moving closer / In", directionCamera), new MultiAcapFilterOption(carMovingAway, "Moving away / Out", directionMetada))
+                new TwoChoicesFilter(new MultiAcapFilterOption(carMovingCloser, "Moving closer / In", movingCloserValues), new MultiAcapFilterOption(carMovingAway, "Moving away / Out", movingAwayValues))
                 {
                     Id = Guid.Parse("846FA1D9-EB32-4F69-B191-BC0B2793DE8F"),
                     FilterType = SearchFilterType.Direction,

@@ -10,28 +10,28 @@ namespace Telvonex.SearchAgents.Lpv
         public static List<AcapDefinition> GetList()
         {
             // The topic prefix shared by every app's event topic below.
-            var s = "tnsaxis:CameraApplicationPlatform/";
+            var topicPrefix = "tnsaxis:CameraApplicationPlatform/";
             var sentenceCaseValue = new SentenceCaseFilterValueConverter();
             // Maps the raw Vaxtor direction values to display text. For example, "-1" becomes
             // "Moving away".
-            var directionCamera = new Dictionary<string, string>
+            var directionTexts = new Dictionary<string, string>
             {
                 {"1", "Moving closer" },
                 {"-1", "Moving away" }
             };
-            var listFilterValueConverter = new ListFilterValueConverter(directionCamera);
+            var listFilterValueConverter = new ListFilterValueConverter(directionTexts);
 
             return new List<AcapDefinition>
             {
-                new AcapDefinition(AcapType.Alpv, s + "ALPV.AllPlates", new List<IAcapFilterDefinition>
+                new AcapDefinition(AcapType.Alpv, topicPrefix + "ALPV.AllPlates", new List<IAcapFilterDefinition>
                 {
                     new ExtendedAcapFilterDefinition(SearchFilterType.LicensePlate, "text", null),
                 }),
-                new AcapDefinition(AcapType.FfGroup, s + "LPR", new List<IAcapFilterDefinition>
+                new AcapDefinition(AcapType.FfGroup, topicPrefix + "LPR", new List<IAcapFilterDefinition>
                 {
                     new ExtendedAcapFilterDefinition(SearchFilterType.LicensePlate, "text", null)
                 }),
-                new AcapDefinition(AcapType.FfGroupCammra, s + "VMMCR", new List<IAcapFilterDefinition>
+                new AcapDefinition(AcapType.FfGroupCammra, topicPrefix + "VMMCR", new List<IAcapFilterDefinition>
                 {
                     new ExtendedAcapFilterDefinition(SearchFilterType.LicensePlate, "text", null),
                     new ExtendedAcapFilterDefinition(SearchFilterType.Country, "country", null),
@@ -41,7 +41,7 @@ namespace Telvonex.SearchAgents.Lpv
                     new ExtendedAcapFilterDefinition(SearchFilterType.VehicleType, "car_type",sentenceCaseValue),
                     new ExtendedAcapFilterDefinition(SearchFilterType.Direction, "carMoveDirection", sentenceCaseValue)
                 }),
-                new AcapDefinition(AcapType.Vaxtor, s + "Analysis/ALPRv2", new List<IAcapFilterDefinition>
+                new AcapDefinition(AcapType.Vaxtor, topicPrefix + "Analysis/ALPRv2", new List<IAcapFilterDefinition>
                 {
                     new ExtendedAcapFilterDefinition(SearchFilterType.LicensePlate, "plate", null),
                     new ExtendedAcapFilterDefinition(SearchFilterType.Country, "country", null),
