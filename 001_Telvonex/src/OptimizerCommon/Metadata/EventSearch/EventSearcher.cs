@@ -72,13 +72,12 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
                 throw new Exception("No event rules set");
             }
 
-            string xml = metadata;
             XNamespace xmlns = "http://docs.oasis-open.org/wsn/b-2";
             XNamespace tns1 = "http://www.onvif.org/ver10/schema";
 
             try
             {
-                StringReader sr = new StringReader(xml);
+                StringReader sr = new StringReader(metadata);
                 XElement xmlTree = XElement.Load(sr);
 
                 IEnumerable<XElement> notifications =
@@ -118,7 +117,7 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
                 deviceReport.ErrorCount++;
                 if (deviceReport.ErrorCount == 1)
                 {
-                    Log.Warn("At least one parse error occurred: " + exception.Message + " (data: \"" + xml.Substring(0, Math.Min(100, xml.Length)) + "...\")");
+                    Log.Warn("At least one parse error occurred: " + exception.Message + " (data: \"" + metadata.Substring(0, Math.Min(100, metadata.Length)) + "...\")");
                 }
             }
         }
@@ -131,11 +130,11 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch
         {
             // Rules are tried in list order and only the first match is reported, so one event
             // raises at most one OnMatch.
-            foreach (EventRule tuple in EventRules)
+            foreach (EventRule rule in EventRules)
             {
-                if (tuple.Match(simpleEvent))
+                if (rule.Match(simpleEvent))
                 {
-                    SendMatch(simpleEvent, source, tuple, cookie);
+                    SendMatch(simpleEvent, source, rule, cookie);
                     break;
                 }
             }

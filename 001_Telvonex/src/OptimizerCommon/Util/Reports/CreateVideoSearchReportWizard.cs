@@ -66,37 +66,20 @@ namespace Telvonex.OptimizerCommon.Util.Reports
     {
       get
       {
-        string title = "Search report";
-        string reportName = reportNameTextBox.Text;
-        string notes = notesTextBox.Text;
-        DateTime utcNow = DateTime.UtcNow;
-        LoginSettings loginSettings1;
-        if (LoginSettingsCache.LoginSettings == null)
-        {
-          loginSettings1 = null;
-        }
-        else
-        {
-          IEnumerable<LoginSettings> loginSettings2 = LoginSettingsCache.LoginSettings;
-          loginSettings1 = loginSettings2 != null ? loginSettings2.FirstOrDefault() : null;
-        }
-        string fullyQualifiedUserName = loginSettings1?.FullyQualifiedUserName;
-        List<VideoSearchItem> videoSearchItems = this.videoSearchItems;
-        ReportSettings reportSettings = new ReportSettings(true);
-        return new VideoSearchReport(title, reportName, notes, utcNow, fullyQualifiedUserName, reportSettings, videoSearchItems);
+        LoginSettings loginSettings = LoginSettingsCache.LoginSettings?.FirstOrDefault();
+        return new VideoSearchReport("Search report", reportNameTextBox.Text, notesTextBox.Text, DateTime.UtcNow, loginSettings?.FullyQualifiedUserName, new ReportSettings(true), videoSearchItems);
       }
     }
 
     public string CreateOutputFileName()
     {
-      string text1 = "Report";
+      string name = "Report";
       // Only an empty name falls back to "Report"; a name of only spaces is kept.
       if (!string.IsNullOrEmpty(reportNameTextBox.Text))
-        text1 = MakeSafeFileName(reportNameTextBox.Text);
+        name = MakeSafeFileName(reportNameTextBox.Text);
       // Local time here, while the report is stamped in UTC; the result looks like
       // "Name_yyyy-MM-dd--HH-mm-ss.pdf".
-      string text2 = DateTime.Now.ToString("yyyy-MM-dd--HH-mm-ss");
-      return Path.Combine(reportDestinationLinkLabel.Text, text1 + "_" + text2 + ".pdf");
+      return Path.Combine(reportDestinationLinkLabel.Text, name + "_" + DateTime.Now.ToString("yyyy-MM-dd--HH-mm-ss") + ".pdf");
     }
 
     private void LoadVideoSearchItem(int index)
@@ -110,8 +93,7 @@ namespace Telvonex.OptimizerCommon.Util.Reports
           return;
         videoSearchItemIndex = index;
         VideoSearchItem videoSearchItem = this.videoSearchItems[videoSearchItemIndex];
-        string str = string.Format("Item {0} / {1}", videoSearchItemIndex + 1, this.videoSearchItems.Count);
-        videoSearchItemTitle.Text = str + ": " + videoSearchItem.Title;
+        videoSearchItemTitle.Text = string.Format("Item {0} / {1}", videoSearchItemIndex + 1, this.videoSearchItems.Count) + ": " + videoSearchItem.Title;
         cameraNameLabel.Text = videoSearchItem.Camera.Name;
         timestampLabel.Text = videoSearchItem.Timestamp.ToLocalTime().ToString();
         snapshotSelector.Camera = videoSearchItem.Camera.FQID;
