@@ -122,8 +122,8 @@ namespace SmartClient
             foreach (DataGridViewRow row in grid.Rows)
             {
                 string Cell(string name) => row.Cells[name].FormattedValue?.ToString();
-                var call = row.Cells["Icon1"].Value == CallHistoryForm.AnsweredIcon ? "answered" : "declined";
-                var door = row.Cells["Icon2"].Value == CallHistoryForm.DoorOpenIcon ? "door opened" : "door locked";
+                var call = row.Cells["CallStatusIcon"].Value == CallHistoryForm.AnsweredIcon ? "answered" : "declined";
+                var door = row.Cells["DoorStatusIcon"].Value == CallHistoryForm.DoorOpenIcon ? "door opened" : "door locked";
                 Console.WriteLine($"[window]   {call,-8}  {door,-11}  {Cell("Date")}  {Cell("Time")}  {Cell("CallDuration")}  {Cell("CameraModelData")}");
             }
             Console.WriteLine("[window] listed");

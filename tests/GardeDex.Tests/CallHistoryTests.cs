@@ -47,8 +47,8 @@ namespace GardeDex.Tests
                     var form = Application.OpenForms.OfType<CallHistoryForm>().Single();
                     MonoWinForms.Pump(() => form.Reloading.IsCompleted);
                     var rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => (CallHistoryDataStruct)r.DataBoundItem).ToList();
-                    Assert.Equal(new[] { CallHistoryForm.DeclinedIcon, CallHistoryForm.DeclinedIcon, CallHistoryForm.AnsweredIcon }, rows.Select(r => r.Icon1));
-                    Assert.Equal(new[] { CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorOpenIcon }, rows.Select(r => r.Icon2));
+                    Assert.Equal(new[] { CallHistoryForm.DeclinedIcon, CallHistoryForm.DeclinedIcon, CallHistoryForm.AnsweredIcon }, rows.Select(r => r.CallStatusIcon));
+                    Assert.Equal(new[] { CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorLockedIcon, CallHistoryForm.DoorOpenIcon }, rows.Select(r => r.DoorStatusIcon));
                     Assert.All(rows, r => Assert.Equal(Resources.Today, r.Date));
                     Assert.Equal("Call History", button.Title);
 
@@ -78,7 +78,7 @@ namespace GardeDex.Tests
         {
             var row = CallHistoryForm.CreateRow(Call(Today.AddHours(10), Today.AddHours(10.1), reason), Station, new DateTime[0], Today);
             Assert.Equal(answered, row.CallHistoryData.Answered);
-            Assert.Same(answered ? CallHistoryForm.AnsweredIcon : CallHistoryForm.DeclinedIcon, row.Icon1);
+            Assert.Same(answered ? CallHistoryForm.AnsweredIcon : CallHistoryForm.DeclinedIcon, row.CallStatusIcon);
             Assert.Same(Station, row.CameraModelData);
         }
 
@@ -108,7 +108,7 @@ namespace GardeDex.Tests
             var start = Today.AddHours(10).ToUniversalTime();
             var row = CallHistoryForm.CreateRow(Call(Today.AddHours(10), Today.AddHours(10).AddSeconds(90), "Terminated"), Station,
                 new[] { start.AddSeconds(secondsAfterStart) }, Today);
-            Assert.Same(opened ? CallHistoryForm.DoorOpenIcon : CallHistoryForm.DoorLockedIcon, row.Icon2);
+            Assert.Same(opened ? CallHistoryForm.DoorOpenIcon : CallHistoryForm.DoorLockedIcon, row.DoorStatusIcon);
         }
 
         [Fact]
@@ -116,7 +116,7 @@ namespace GardeDex.Tests
         {
             var start = DateTime.Now.AddMinutes(-1);
             var row = CallHistoryForm.CreateRow(Call(start, null, "AcceptedByRemote"), Station, new[] { start.ToUniversalTime().AddSeconds(30) }, Today);
-            Assert.Same(CallHistoryForm.DoorOpenIcon, row.Icon2);
+            Assert.Same(CallHistoryForm.DoorOpenIcon, row.DoorStatusIcon);
         }
 
         /// <summary>

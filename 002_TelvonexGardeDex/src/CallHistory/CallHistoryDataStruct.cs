@@ -21,8 +21,8 @@ namespace Telvonex.GardeDex.CallHistory
 			CameraModelData cameraModelData,
 			CallHistoryData callHistoryData)
         {
-            this.Icon1 = iconCallStatus;
-            this.Icon2 = iconDoorStatus;
+            this.CallStatusIcon = iconCallStatus;
+            this.DoorStatusIcon = iconDoorStatus;
             this.Date = date;
             this.Time = time;
             this.CallDuration = callDuration;
@@ -30,8 +30,8 @@ namespace Telvonex.GardeDex.CallHistory
             this.CallHistoryData = callHistoryData;
         }
 
-        public Image Icon1 { get; set; }
-        public Image Icon2 { get; set; }
+        public Image CallStatusIcon { get; set; }
+        public Image DoorStatusIcon { get; set; }
         public string Date { get; set; }
         public string Time { get; set; }
         public string CallDuration { get; set; }
