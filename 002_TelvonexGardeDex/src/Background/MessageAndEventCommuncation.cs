@@ -10,10 +10,10 @@ namespace Telvonex.GardeDex.Background
         /// Both channels are stored as given, with no null checks, so either one may still be null
         /// when it is read back.
         /// </summary>
-        public MessageAndEventCommuncation(VideoOS.Platform.Messaging.MessageCommunication messageCommuncation, object eventCommunicator)
+        public MessageAndEventCommuncation(VideoOS.Platform.Messaging.MessageCommunication messageCommunication, object eventCommunicator)
         {
-            MessageCommunication = messageCommuncation;
-            EventComunicator = eventCommunicator;
+            MessageCommunication = messageCommunication;
+            EventCommunicator = eventCommunicator;
         }
 
         #region Properties
@@ -22,7 +22,7 @@ namespace Telvonex.GardeDex.Background
         /// This is kept as object, so callers must cast it to the concrete communicator type before
         /// use.
         /// </summary>
-        internal object EventComunicator { get; set; }
+        internal object EventCommunicator { get; set; }
         internal VideoOS.Platform.Messaging.MessageCommunication MessageCommunication { get; set; }
 
         #endregion Properties

@@ -15,8 +15,8 @@ namespace Telvonex.GardeDex.Client
         /// <param name="id">
         /// The id.
         /// </param>
-        /// <param name="modelName">
-        /// The model name.
+        /// <param name="model">
+        /// The model.
         /// </param>
         /// <param name="cameras">
         /// list of cameras
@@ -35,7 +35,7 @@ namespace Telvonex.GardeDex.Client
         /// </param>
         public DoorStationInfo(
             string id,
-            CameraModel modelName,
+            CameraModel model,
             List<Item> cameras,
             Item speaker,
             Item microphone,
@@ -45,8 +45,7 @@ namespace Telvonex.GardeDex.Client
             // No argument is checked here, so any of these values may be null and later readers
             // must allow for that.
             this.Id = id;
-            // ModelName holds the CameraModel object itself, not a string, despite its name.
-            this.ModelName = modelName;
+            this.Model = model;
             // The caller's list objects are kept as they are, not copied. Changes the caller makes
             // to them afterwards show up here, even though the properties have no setters.
             this.Cameras = cameras;
@@ -62,9 +61,9 @@ namespace Telvonex.GardeDex.Client
         public string Id { get; }
 
         /// <summary>
-        /// Gets the model name.
+        /// Gets the model.
         /// </summary>
-        public CameraModel ModelName { get; }
+        public CameraModel Model { get; }
 
         /// <summary>
         /// Gets the cameras.

@@ -35,7 +35,7 @@ namespace Telvonex.GardeDex.UI
         /// </summary>
         public ThemeController()
         {
-            ReIniateThemeColors();
+            ReInitiateThemeColors();
             SetupTheme();
         }
 
@@ -49,7 +49,7 @@ namespace Telvonex.GardeDex.UI
             List<Button> customActionButtons,
             List<Label> labelTexts)
         {
-            ReIniateThemeColors();
+            ReInitiateThemeColors();
             SetupTheme();
 
             // Expects at least four labels; the fourth is the one that blinks.
@@ -148,7 +148,7 @@ namespace Telvonex.GardeDex.UI
             return resized;
         }
 
-        internal void ReIniateThemeColors()
+        internal void ReInitiateThemeColors()
         {
             // Any other theme type keeps the previous colors, which start as black.
             switch (ClientControl.Instance.Theme.ThemeType)

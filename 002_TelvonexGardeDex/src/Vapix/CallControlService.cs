@@ -51,9 +51,9 @@ namespace Telvonex.GardeDex.Vapix
             }
             // The call id is inserted into the JSON as it is, with no escaping.
             var data = "{\"axcall:TerminateCall\": {\"CallId\" : \"" + callId + "\"}}";
-            var reasponseBody = await driverCommandSender.SendPostCommandAsync("vapix/call", data);
+            var responseBody = await driverCommandSender.SendPostCommandAsync("vapix/call", data);
 
-            Log.Debug($"Call termination request sent. Response: {reasponseBody}");
+            Log.Debug($"Call termination request sent. Response: {responseBody}");
 
         }
     }

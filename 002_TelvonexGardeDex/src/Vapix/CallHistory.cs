@@ -22,12 +22,12 @@ namespace Telvonex.GardeDex.Vapix
             // or a failure, the next call sends a new one.
             if (callHistoryListTask == null || callHistoryListTask.IsCompleted)
             {
-                callHistoryListTask = InitateAsync(cameraFQID);
+                callHistoryListTask = InitiateAsync(cameraFQID);
             }
             return callHistoryListTask;
         }
 
-        private async Task<List<CallStatusData>> InitateAsync(FQID id)
+        private async Task<List<CallStatusData>> InitiateAsync(FQID id)
         {
             var callHistoryList = new List<CallStatusData>();
             var data = "{\"axcall:GetCallStatuses\":{}}";

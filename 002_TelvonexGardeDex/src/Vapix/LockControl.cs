@@ -39,7 +39,7 @@ namespace Telvonex.GardeDex.Vapix
         public LockControl(FQID id)
         {
             driverCommandSender = new DriverCommandSender(id) { LoggingEnabled = false };
-            var doorstiationInfo = GardeDexDefinition.GetDoorStationInfo(true);
+            var doorStations = GardeDexDefinition.GetDoorStationInfo(true);
 
             // On a definition error the instance only marks itself failed, and OpenAsync then does
             // nothing.
@@ -49,7 +49,7 @@ namespace Telvonex.GardeDex.Vapix
                 return;
             }
 
-            foreach (var cameraModel in doorstiationInfo)
+            foreach (var cameraModel in doorStations)
             {
                 foreach (var item in cameraModel.Cameras)
                 {
@@ -221,8 +221,8 @@ namespace Telvonex.GardeDex.Vapix
 
         private async Task<int> GetPortStatusAsync(PortType portType)
         {
-            var portStatuses = await this.GetLockPortAsync();
-            var portValues = new List<int>(portStatuses.Count);
+            var lockPorts = await this.GetLockPortAsync();
+            var portValues = new List<int>(lockPorts.Count);
             switch (portType)
             {
                 case PortType.Door:
@@ -231,11 +231,11 @@ namespace Telvonex.GardeDex.Vapix
                     portValues.Add(this.GetOpenValue(await this.driverCommandSender.SendGetCommandAsync(this.portApi, "check=2")));
                     break;
                 case PortType.Lock:
-                    foreach (var portStatus in portStatuses)
+                    foreach (var lockPort in lockPorts)
                     {
                         // Lock ports use the one-based indexes from InternalGetIOPortAsync
                         // directly as the port.cgi check number.
-                        portValues.Add(this.GetOpenValue(await this.driverCommandSender.SendGetCommandAsync(this.portApi, string.Format("check={0}", portStatus))));
+                        portValues.Add(this.GetOpenValue(await this.driverCommandSender.SendGetCommandAsync(this.portApi, string.Format("check={0}", lockPort))));
                     }
 
                     break;

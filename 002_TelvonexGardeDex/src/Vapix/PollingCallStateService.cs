@@ -166,9 +166,7 @@ namespace Telvonex.GardeDex.Vapix
             var callStatusJson = JObject.Parse(responseBody)["CallStatus"];
             var callStatus = callStatusJson.ToObject<CallStatusData[]>();
 
-            var vmsCall = callStatus.FirstOrDefault(s => s.CallType == "VMS");
-
-            return vmsCall;
+            return callStatus.FirstOrDefault(s => s.CallType == "VMS");
         }
 
         /// <summary>
