@@ -205,8 +205,7 @@ namespace Telvonex.GardeDex.Vapix
         /// </summary>
         private string GetPropertyValue(MatchEventArgs e, string propertyName)
         {
-            var prop = e.SimpleItems.FirstOrDefault(i => i.Name == propertyName);
-            return prop?.Value;
+            return e.SimpleItems.FirstOrDefault(i => i.Name == propertyName)?.Value;
         }
     }
 }
